@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Collections.Specialized;
-using GraspCRM.Frame.Data;
+using ZalvoLio.Frame.Data;
 using Operation.Dal;
 using Operation.BBS;
 namespace Operation.BBS
@@ -52,11 +52,9 @@ namespace Operation.BBS
 				+" join roleUser d on d.rlId=c.rlId and d.emId="+emId
 				+" where a.id="+boardID);
 			BBS_RightInfo model=new BBS_RightInfo();
-			// ID is set to the board id, not to the id of the rights row, so callers that pass
-			// this model to UpdateRightsByID send the board id as the row id.
-			model.ID=boardID;
 			if(ds.Tables[0].Rows.Count>0)
 			{
+				model.ID=int.Parse(ds.Tables[0].Rows[0]["ID"].ToString());
 				// A DBNull column turns into "", so a null column leaves the property at its
 				// default of 0 or false. int.Parse throws on any other non-integer text.
 				if(ds.Tables[0].Rows[0]["RoleID"].ToString()!="")

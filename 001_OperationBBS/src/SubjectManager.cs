@@ -223,7 +223,7 @@ namespace Operation.BBS
                 {
                     DBConnection.ExecuteNonQuery("spBBS_DeleteSubject", "BBS_Subject", dr["ID"], dr["IsVote"],
                                                  dr["IsVoteAccess"], EpId);
-                    attMgr.DeleteFilesByobjectId("BBS_Subject", dr["ID"].ToString(), ref attFiles);
+                    attMgr.DeleteFilesByobjectId("BBS_Subject", dr["ID"].ToString(), out attFiles);
                 }
             }
             catch (Exception ee)
@@ -492,7 +492,7 @@ namespace Operation.BBS
         public int MoveSubjects(int subjectID, int sourceBoardID, int destBoardID)
         {
             return
-                DBConnection.ExecuteNonQuery("update bbs_subject set boardId=" + destBoardID + " where boardId=" +
+                DBConnection.ExecuteNonQuery(CommandType.Text, "update bbs_subject set boardId=" + destBoardID + " where boardId=" +
                                              sourceBoardID + " and Id=" + subjectID + " and epId=" + EpId);
         }
     }

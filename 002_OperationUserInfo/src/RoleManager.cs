@@ -6,7 +6,7 @@ using System.Data.Common;
 using System.Data.SqlClient;
 
 
-using GraspCRM.Frame;
+using ZalvoLio.Frame;
 using Operation.Dal;
 
 namespace Operation.UserInfo

@@ -6,7 +6,7 @@ using System.Data.Common;
 using System.Data.SqlClient;
 
 
-using GraspCRM.Frame;
+using ZalvoLio.Frame;
 using Operation.Dal;
 
 namespace Operation.UserInfo
@@ -57,6 +57,7 @@ namespace Operation.UserInfo
 
         public void UpdateRole(int epId,int rlId,string emIds)
         {
+            AddRoleUser(epId, rlId, emIds);
         }
 
 

@@ -3,7 +3,7 @@ using System.Collections.Specialized;
 using System.Data.SqlClient;
 using System.Data;
 
-using GraspCRM.Frame;
+using ZalvoLio.Frame;
 
 using Operation.Dal;
 

@@ -2,12 +2,12 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Text;
-using GraspCRM.Frame.Data;
+using ZalvoLio.Frame.Data;
 using System.Collections;
 using System.Collections.Specialized;
 using Operation.Dal;
 using Operation.SysSetting;
-using GraspCRM.Frame.Config;
+using ZalvoLio.Frame.Config;
 
 namespace Operation.Customer
 {
