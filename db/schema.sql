@@ -26,13 +26,12 @@ create table roleUser (
     rlId int not null
 );
 
--- flag: 1 a role's right, 0 an employee's; rightFlag: 1 customers, 2 share (audit),
+-- flag: 1 a role's right, 0 an employee's (objectId holds the role or the employee); rightFlag: 1 customers, 2 share (audit),
 -- 3 customer access level, 4 object types (rightTypeId holds the objectTypeId).
 create table "right" (
     rtId int generated always as identity primary key,
     epId int not null,
     objectId int,
-    emId int,
     flag int not null default 1,
     rightFlag int not null,
     rightId int,

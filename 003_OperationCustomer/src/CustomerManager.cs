@@ -943,11 +943,11 @@ namespace Operation.Customer
 			string sql="";
 			if(parentTypeId==null||parentTypeId=="")
 			{
-				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId and b.flag=0 and b.rightFlag=1 and b.emId="+emId+" where parentTypeId is null or parentTypeId='' and clTypeId='"+RootDefaultId+"' and a.epId="+epId ;
+				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId and b.flag=0 and b.rightFlag=1 and b.objectId="+emId+" where parentTypeId is null or parentTypeId='' and clTypeId='"+RootDefaultId+"' and a.epId="+epId ;
 			}
 			else
 			{
-				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId and b.flag=0 and b.rightFlag=1 and b.emId="+emId+" where parentTypeId='"+SqlEscape(parentTypeId)+"' and a.epId="+epId ;
+				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId and b.flag=0 and b.rightFlag=1 and b.objectId="+emId+" where parentTypeId='"+SqlEscape(parentTypeId)+"' and a.epId="+epId ;
 			}	
 			DataSet ds=base.DBConnection.ExecuteDataSet(CommandType.Text,sql);
 			return ds;

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Specialized;
+using System.Data;
+using System.Data.Common;
+using System.Threading;
+using Operation.BBS;
+using Operation.UserInfo;
+using ZalvoLio.Frame.Config;
+using ZalvoLio.Frame.Data;
+
+namespace Operation.Tests
+{
+    /// <summary>
+    /// A company of the test's own, with its first login employee, made as the host's login module would.
+    /// </summary>
+    public sealed class Company
+    {
+        public static readonly Database Db;
+        private static int _next = 100;
+
+        /// <summary>
+        /// Made first on the new database, so that its employee is emId 1.
+        /// </summary>
+        public static readonly Company First;
+
+        static Company()
+        {
+            DbProviderFactories.RegisterFactory(CurConfigInfo.Instance.ProviderName, SqlServerStandIn.StandInFactory.Instance);
+            Db = new Database(CurConfigInfo.Instance.ConnectionString, CurConfigInfo.Instance.ProviderName);
+            First = new Company();
+        }
+
+        public readonly int EpId;
+        public readonly string Login;
+        public readonly int EmId;
+
+        public Company()
+        {
+            EpId = Interlocked.Increment(ref _next);
+            Login = "u" + EpId;
+            EmId = AddEmployee(Login);
+        }
+
+        public int AddEmployee(string login)
+        {
+            DbCommand cmd = Db.GetSqlStringCommand("insert into employee(epId,emName,loginName) values(@epId,@login,@login);select SCOPE_IDENTITY()");
+            Db.AddInParameter(cmd, "epId", DbType.Int32, EpId);
+            Db.AddInParameter(cmd, "login", DbType.AnsiString, login);
+            return Convert.ToInt32(Db.ExecuteScalar(cmd));
+        }
+
+        public static object Scalar(string sql)
+        {
+            return Db.ExecuteScalar(CommandType.Text, sql);
+        }
+
+        public NameValueCollection Form(params string[] pairs)
+        {
+            var form = new NameValueCollection { { "UserID", Login }, { "epId", EpId.ToString() }, { "loginId", EmId.ToString() } };
+            for (int i = 0; i < pairs.Length; i += 2)
+            {
+                form[pairs[i]] = pairs[i + 1];
+            }
+            return form;
+        }
+
+        /// <summary>
+        /// A role of the employee that may see, add and reply on the board.
+        /// </summary>
+        public int Role(int boardId, string name = "staff")
+        {
+            int rlId = new RoleManager(Login).Add(EpId, name);
+            new RoleUserManager(Login).AddRoleUser(EpId, EmId, rlId);
+            Right(boardId, rlId);
+            return rlId;
+        }
+
+        public void Right(int boardId, int rlId)
+        {
+            new BBS_rightManager(Login).UpdateRightByRole(new BBS_RightInfo { BoardID = boardId, RoleID = rlId, IsShowBoard = true, IsAdd = true, EpId = EpId }, rlId, "easy");
+        }
+
+        public int Board(string name, string parentId = "")
+        {
+            var mgr = new BoardManager(Login);
+            mgr.GetNewCurrentClassId(EpId, EmId, "BBS_Board", parentId, out string classId);
+            return mgr.Add(new Board { Name = name, ClassID = classId, ParentID = parentId, IsBoard = true, SortNum = mgr.CreateSortNum(parentId), EpId = EpId });
+        }
+
+        public int Subject(int boardId, string name, int parentId = 0, string login = null, int emId = 0, string limitLook = "")
+        {
+            new SubjectManager(login ?? Login).Add(out int id, boardId.ToString(), EpId, emId == 0 ? EmId : emId, login ?? Login, "127.0.0.1", parentId, name,
+                false, DateTime.Now, "", name + "的内容", "", false, 0, 0, "", false, "", DateTime.Now, false, 0, 0, limitLook);
+            return id;
+        }
+    }
+}
