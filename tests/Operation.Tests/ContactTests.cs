@@ -74,7 +74,7 @@ namespace Operation.Tests
             Assert.Equal("乙公司" + c.EpId, page.Tables[0].Rows[0]["CLName"]);
             DataTable sms = mgr.GetListByCondition("", "张", "", "", "", "", "", "", "", "1980-01-01", "1980-12-31", "1").Tables[0];
             Assert.Equal("13900000000", sms.Rows[0]["Mobile"]);
-            Assert.Equal(" where a.LMName like '%O''Neil%'".Trim(), mgr.GetWhereSql("", "LMName", "O'Neil"));
+            Assert.Equal("where a.LMName like '%O''Neil%'", mgr.GetWhereSql("", "LMName", "O'Neil"));
             Assert.Equal("where x and a.QQ like '%1%'", mgr.GetWhereSql("where x", "QQ", "1"));
             Assert.Equal("where x", mgr.GetWhereSql("where x", "QQ", ""));
         }

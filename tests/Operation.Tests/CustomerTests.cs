@@ -191,7 +191,6 @@ namespace Operation.Tests
             int clId = Add("关注");
             var form = c.Form("clId", clId.ToString());
             Assert.Equal(1, new CustomerManager(form).WatchCustomer(out string err));
-            new CustomerManager(form).GetDetailbyId(out err, out DataTable dt, out DataTable ext);
             Assert.Equal(1, Company.Scalar("select count(*) from ObjectsRelation where objectAtype='watcherId' and objectBId=" + clId));
             Assert.Equal(0, new CustomerManager(form).WatchCustomer(out err));
             Assert.Equal(0, Company.Scalar("select count(*) from ObjectsRelation where objectAtype='watcherId' and objectBId=" + clId));
