@@ -301,10 +301,9 @@ begin
         select count(*) into child_number from client c
             where c.epId = p_epId and c.emId = p_emId and c.clTypeId like p_parentId || '_%';
     else
-        select coalesce(max(right(b.ClassID, 6)::int), 100000) + 1 into child_number
+        select coalesce(max(right(b.ClassID, 6)::int), 100000) + 1, count(*) into child_number, child_count
             from BBS_Board b where b.epId = p_epId and b.ParentID = coalesce(p_parentId, '') and b.ClassID <> b.ParentID;
         classId := coalesce(p_parentId, '') || child_number;
-        select count(*) into child_count from BBS_Board b where b.epId = p_epId and b.ParentID = coalesce(p_parentId, '') and b.ClassID <> b.ParentID;
         select count(*) into child_number from BBS_Board b where b.epId = p_epId and b.ClassID like coalesce(p_parentId, '') || '_%';
     end if;
 end $$;

@@ -69,9 +69,29 @@ namespace Operation.Tests
         /// </summary>
         public int Role(int boardId, string name = "staff")
         {
+            int rlId = Role(name);
+            Right(boardId, rlId);
+            return rlId;
+        }
+
+        /// <summary>
+        /// A new role, held by the employee.
+        /// </summary>
+        public int Role(string name)
+        {
             int rlId = new RoleManager(Login).Add(EpId, name);
             new RoleUserManager(Login).AddRoleUser(EpId, EmId, rlId);
-            Right(boardId, rlId);
+            return rlId;
+        }
+
+        /// <summary>
+        /// The customer type 000001 and a role of the employee that may use it, as the system settings make them.
+        /// </summary>
+        public int CustomerTypeRole(out int otId)
+        {
+            otId = (int)Scalar("insert into objectType(epId,objectTypeId,otName,otType) values(" + EpId + ",'000001','客户',',1,');select SCOPE_IDENTITY()");
+            int rlId = Role("销售");
+            Scalar("insert into [right](epId,objectId,flag,rightFlag,rightTypeId) values(" + EpId + "," + rlId + ",1,4,'000001')");
             return rlId;
         }
 

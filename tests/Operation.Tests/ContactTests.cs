@@ -86,10 +86,7 @@ namespace Operation.Tests
             Add(clId, "赵六");
             Add(Customer("无类型公司"), "钱七");
             Company.Scalar("update client set objectTypeId='000001' where clId=" + clId);
-            Company.Scalar("insert into objectType(epId,objectTypeId,otName,otType) values(" + c.EpId + ",'000001','客户',',1,')");
-            int rlId = new Operation.UserInfo.RoleManager(c.Login).Add(c.EpId, "销售");
-            new Operation.UserInfo.RoleUserManager(c.Login).AddRoleUser(c.EpId, c.EmId, rlId);
-            Company.Scalar("insert into [right](epId,objectId,flag,rightFlag,rightTypeId) values(" + c.EpId + "," + rlId + ",1,4,'000001')");
+            c.CustomerTypeRole(out int otId);
             DataSet page = new LinkManManager(c.Login).GetListByConditionType(0, c.EpId, 0, 0, 10, 1, "", "", out int total);
             Assert.Equal(1, total);
             Assert.Equal("赵六", page.Tables[0].Rows[0]["LMName"]);

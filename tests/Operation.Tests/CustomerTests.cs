@@ -4,7 +4,6 @@ using System.Collections.Specialized;
 using System.Data;
 using System.IO;
 using Operation.Customer;
-using Operation.UserInfo;
 using ZalvoLio.Frame.Config;
 using Xunit;
 
@@ -16,15 +15,9 @@ namespace Operation.Tests
         private readonly int otId;
         private readonly int rlId;
 
-        /// <summary>
-        /// The customer type 000001 and a role of the employee that may use it, as the system settings make them.
-        /// </summary>
         public CustomerTests()
         {
-            otId = (int)Company.Scalar("insert into objectType(epId,objectTypeId,otName,otType) values(" + c.EpId + ",'000001','客户',',1,');select SCOPE_IDENTITY()");
-            rlId = new RoleManager(c.Login).Add(c.EpId, "销售");
-            new RoleUserManager(c.Login).AddRoleUser(c.EpId, c.EmId, rlId);
-            Company.Scalar("insert into [right](epId,objectId,flag,rightFlag,rightTypeId) values(" + c.EpId + "," + rlId + ",1,4,'000001')");
+            rlId = c.CustomerTypeRole(out otId);
         }
 
         private NameValueCollection Form(string name, params string[] pairs)

@@ -69,8 +69,7 @@ namespace Operation.Tests
         {
             var c = new Company();
             int board = c.Board("版块");
-            int rlId = new Operation.UserInfo.RoleManager(c.Login).Add(c.EpId, "甲");
-            new Operation.UserInfo.RoleUserManager(c.Login).AddRoleUser(c.EpId, c.EmId, rlId);
+            int rlId = c.Role("甲");
             var mgr = new BBS_rightManager(c.Login);
             mgr.UpdateRightByRole(new BBS_RightInfo { BoardID = board, RoleID = rlId, IsShowBoard = true, EpId = c.EpId }, rlId, "full");
             BBS_RightInfo model = mgr.GetRightByBoard(board, c.EmId);
