@@ -51,13 +51,16 @@ create function convert(type text, value timestamp, style int) returns text
                 coalesce(substring(type from '\((\d+)\)')::int, 30))
 $$;
 
--- + joins text; text - int and text > int convert the text to a number; timestamp + int adds days.
+-- + joins text; text - int and text > int convert the text to a number; int LIKE text converts the
+-- number to text; timestamp + int adds days.
 create function tsql_concat(text, text) returns text language sql immutable as 'select $1 || $2';
 create operator + (leftarg = text, rightarg = text, function = tsql_concat);
 create function tsql_minus(text, int) returns int language sql immutable as 'select $1::int - $2';
 create operator - (leftarg = text, rightarg = int, function = tsql_minus);
 create function tsql_greater(text, int) returns boolean language sql immutable as 'select $1::int > $2';
 create operator > (leftarg = text, rightarg = int, function = tsql_greater);
+create function tsql_like(int, text) returns boolean language sql immutable as 'select $1::text like $2';
+create operator ~~ (leftarg = int, rightarg = text, function = tsql_like);
 create function tsql_add_days(timestamp, int) returns timestamp language sql immutable as 'select $1 + $2 * interval ''1 day''';
 create operator + (leftarg = timestamp, rightarg = int, function = tsql_add_days);
 

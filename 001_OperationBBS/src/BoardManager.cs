@@ -374,7 +374,7 @@ namespace Operation.BBS
 
 					//获得被删除节点的同级
 					int lastLength = int.Parse(classId.Substring(classId.Length - 1, 1));
-                    DBConnection.ExecuteNonQuery(tran, CommandType.Text, "update BBS_Board set classId=left(classId,len(classId)-1)+right(classId,1)-1 where epId=" + epId + " and parentId='" + EscapeSql(parentID) + "' and right(classId,1)>" + lastLength);
+                    DBConnection.ExecuteNonQuery(tran, CommandType.Text, "update BBS_Board set classId=left(classId,len(classId)-1)+cast(right(classId,1)-1 as varchar) where epId=" + epId + " and parentId='" + EscapeSql(parentID) + "' and right(classId,1)>" + lastLength);
 
 					tran.Commit();
 				}

@@ -451,8 +451,8 @@ namespace Operation.Customer
 
             if (strType == "1")
             {
-                strSql = "select LMName,Mobile from vLinkManForSms a " + strWhere;
                 strWhere = strWhere + " and a.epId=" + base.EpId + " order by a.lmId desc";
+                strSql = "select LMName,Mobile from vLinkManForSms a " + strWhere;
             }
             DbCommand dbComm = DBConnection.GetSqlStringCommand(strSql);
             DataSet dsResult = DBConnection.ExecuteDataSet(dbComm);

@@ -172,10 +172,10 @@ namespace Operation.AttachMent
                         // Rows with an empty path have no file on disk to remove.
                         if (att_file != "")
                         {
-                            // Stored paths use forward slashes. They are turned into backslashes
-                            // and appended to AbsUploadPath, so "doc/a.txt" becomes AbsUploadPath
-                            // + "doc\a.txt".
-                            fi = new System.IO.FileInfo(this.AbsUploadPath + att_file.Replace("/", "\\"));
+                            // Stored paths use forward slashes. They are turned into the system's
+                            // directory separator and appended to AbsUploadPath, so on Windows
+                            // "doc/a.txt" becomes AbsUploadPath + "doc\a.txt".
+                            fi = new System.IO.FileInfo(this.AbsUploadPath + att_file.Replace('/', System.IO.Path.DirectorySeparatorChar));
                             if (fi.Exists)
                             {
                                 fi.Delete();

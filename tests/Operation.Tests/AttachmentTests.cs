@@ -64,7 +64,8 @@ namespace Operation.Tests
             Assert.Empty(mgr.DeleteNotLink("client", c.EpId.ToString(), (c.EmId + 1).ToString()).Tables[0].Rows);
             Assert.Single(mgr.DeleteNotLink("client", c.EpId.ToString(), c.EmId.ToString()).Tables[0].Rows);
 
-            string file = "upload" + c.EpId + ".txt";
+            string file = "folder" + c.EpId + "/upload.txt";
+            Directory.CreateDirectory(CurConfigInfo.Instance.UploadPath + "folder" + c.EpId);
             File.WriteAllText(CurConfigInfo.Instance.UploadPath + file, "x");
             Add("-1", file);
             Assert.Equal(0, new AttachmentManager(c.Form("objTable", "client")).DeleteAtt(out string err));

@@ -149,7 +149,11 @@ namespace Operation.Tests
             Assert.Null(mgr.GetModel(b));
             Assert.Equal("100002", mgr.GetClassIDbyBoardID(c.EpId, third));
 
-            int child = c.Board("甲一", "100001");
+            int empty = c.Board("甲一", "100001");
+            int child = c.Board("甲二", "100001");
+            mgr.DeleteEmptyBoard(c.EpId, empty, "100001", "100001100001");
+            Assert.Null(mgr.GetModel(empty));
+            Assert.Equal("100001100001", mgr.GetClassIDbyBoardID(c.EpId, child));
             c.Subject(child, "帖子");
             Assert.True(mgr.DeleteBoard(c.EpId, a, "", "100001"));
             Assert.Null(mgr.GetModel(a));

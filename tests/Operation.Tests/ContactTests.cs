@@ -72,8 +72,12 @@ namespace Operation.Tests
             Assert.Equal(1, total);
             Assert.Equal("1980-3-2", page.Tables[0].Rows[0]["Birthday"]);
             Assert.Equal("乙公司" + c.EpId, page.Tables[0].Rows[0]["CLName"]);
-            DataTable sms = mgr.GetListByCondition("", "张", "", "", "", "", "", "", "", "1980-01-01", "1980-12-31", "1").Tables[0];
+            mgr.GetListByCondition("乙公司" + c.EpId, "", "", "0", "", "", "", "", "", "1980-01-01", "1980-12-31", 10, 1, out total);
+            Assert.Equal(0, total);
+            new LinkManManager(Form(a, "张三", "epId", new Company().EpId.ToString())).Add(out string err);
+            DataTable sms = mgr.GetListByCondition("", "张", "", "1", "", "", "", "", "", "1980-01-01", "1980-12-31", "1").Tables[0];
             Assert.Equal("13900000000", sms.Rows[0]["Mobile"]);
+            Assert.Single(sms.Rows);
             Assert.Equal("where a.LMName like '%O''Neil%'", mgr.GetWhereSql("", "LMName", "O'Neil"));
             Assert.Equal("where x and a.QQ like '%1%'", mgr.GetWhereSql("where x", "QQ", "1"));
             Assert.Equal("where x", mgr.GetWhereSql("where x", "QQ", ""));
