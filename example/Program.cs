@@ -14,6 +14,17 @@ DbProviderFactories.RegisterFactory(CurConfigInfo.Instance.ProviderName, SqlServ
 var db = new Database(CurConfigInfo.Instance.ConnectionString, CurConfigInfo.Instance.ProviderName);
 const int epId = 1;
 
+// The example's own SQL, its values beside it as name, value pairs.
+object Scalar(string sql, params object[] parameters)
+{
+    DbCommand cmd = db.GetSqlStringCommand(sql);
+    for (int i = 0; i < parameters.Length; i += 2)
+    {
+        db.AddInParameter(cmd, (string)parameters[i], parameters[i + 1] is int ? DbType.Int32 : DbType.AnsiString, parameters[i + 1]);
+    }
+    return db.ExecuteScalar(cmd);
+}
+
 // The login module, not part of this project, makes the company's logins.
 foreach (string login in new[] { "admin", "tom" })
 {
@@ -44,12 +55,12 @@ foreach (DataRow row in subjects.Tables[0].Rows)
     Console.WriteLine("  " + row["ID"] + " " + row["Name"] + " [" + row["boardName"] + "]");
 }
 Console.WriteLine("subjects: " + subjectTotal);
-Console.WriteLine("notice to admin: " + db.ExecuteScalar(CommandType.Text, "select content from Msg where receiverId=" + adminId));
+Console.WriteLine("notice to admin: " + Scalar("select content from Msg where receiverId=@emId", "emId", adminId));
 
 // The system settings module, not part of this project, sets up the customer types a role may use.
-db.ExecuteNonQuery(CommandType.Text, "insert into objectType(epId,objectTypeId,otName,otType) values(" + epId + ",'000001','客户',',1,')");
-db.ExecuteNonQuery(CommandType.Text, "insert into [right](epId,objectId,flag,rightFlag,rightTypeId) values(" + epId + "," + rlId + ",1,4,'000001')");
-int otId = (int)db.ExecuteScalar(CommandType.Text, "select otId from objectType where epId=" + epId);
+Scalar("insert into objectType(epId,objectTypeId,otName,otType) values(@epId,'000001','客户',',1,')", "epId", epId);
+Scalar("insert into [right](epId,objectId,flag,rightFlag,rightTypeId) values(@epId,@rlId,1,4,'000001')", "epId", epId, "rlId", rlId);
+int otId = (int)Scalar("select otId from objectType where epId=@epId", "epId", epId);
 
 var form = new NameValueCollection { { "UserID", "admin" }, { "epId", epId.ToString() }, { "name", "东方公司" }, { "address", "北京" },
     { "postcode", "100000" }, { "homepage", "" }, { "tel", "010-12345678" }, { "fax", "" }, { "email", "" }, { "industry", "制造" },

@@ -37,10 +37,10 @@ namespace Operation.Tests
             int a = Add("-1", "a.txt");
             int b = Add("-1", "b.txt");
             var other = new Company();
-            int foreign = (int)Company.Scalar("insert into AttachInfo(epId,ObjectTable,CoObjID) values(" + other.EpId + ",'client',-1);select SCOPE_IDENTITY()");
+            int foreign = (int)Company.Scalar("insert into AttachInfo(epId,ObjectTable,CoObjID) values(@epId,'client',-1);select SCOPE_IDENTITY()", "epId", other.EpId);
             new AttachmentManager(c.Login).UpdateAttachmentOfObject(42, a + "," + b + "," + foreign + ",");
             Assert.Equal(2, new AttachmentManager(c.Login).GetAttachmentsByObject("client", "42").Tables[0].Rows.Count);
-            Assert.Equal(-1, Company.Scalar("select CoObjID from AttachInfo where ID=" + foreign));
+            Assert.Equal(-1, Company.Scalar("select CoObjID from AttachInfo where ID=@id", "id", foreign));
         }
 
         [Fact]

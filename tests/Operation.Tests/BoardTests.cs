@@ -121,7 +121,7 @@ namespace Operation.Tests
             Assert.True(mgr.MergeBoardSameLevel(c.EpId, b, a, "", 0));
             Assert.Null(mgr.GetModel(b));
             Assert.Equal("100002", mgr.GetClassIDbyBoardID(c.EpId, third));
-            Assert.Equal(a, Company.Scalar("select boardId from BBS_Subject where ID=" + subject));
+            Assert.Equal(a, Company.Scalar("select boardId from BBS_Subject where ID=@id", "id", subject));
         }
 
         [Fact]
@@ -185,8 +185,8 @@ namespace Operation.Tests
             mgr.SaveMyfavorite(c.EpId, c.EmId, new ArrayList { a, b });
             Assert.Equal(2, mgr.GetMyfavorite(c.EmId, c.EpId).Tables[0].Rows.Count);
             mgr.UpdateMyfavoriteOrder(c.EmId, b + "," + a);
-            Assert.Equal(1, Company.Scalar("select sortNum from ObjectsRelation where objectAtype='bbs' and objectAId=" + b));
-            Assert.Equal(2, Company.Scalar("select sortNum from ObjectsRelation where objectAtype='bbs' and objectAId=" + a));
+            Assert.Equal(1, Company.Scalar("select sortNum from ObjectsRelation where objectAtype='bbs' and objectAId=@id", "id", b));
+            Assert.Equal(2, Company.Scalar("select sortNum from ObjectsRelation where objectAtype='bbs' and objectAId=@id", "id", a));
             mgr.SaveMyfavorite(c.EpId, c.EmId, new ArrayList { b });
             Assert.Single(mgr.GetMyfavorite(c.EmId, c.EpId).Tables[0].Rows);
         }

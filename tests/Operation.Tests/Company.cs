@@ -43,15 +43,20 @@ namespace Operation.Tests
 
         public int AddEmployee(string login)
         {
-            DbCommand cmd = Db.GetSqlStringCommand("insert into employee(epId,emName,loginName) values(@epId,@login,@login);select SCOPE_IDENTITY()");
-            Db.AddInParameter(cmd, "epId", DbType.Int32, EpId);
-            Db.AddInParameter(cmd, "login", DbType.AnsiString, login);
-            return Convert.ToInt32(Db.ExecuteScalar(cmd));
+            return (int)Scalar("insert into employee(epId,emName,loginName) values(@epId,@login,@login);select SCOPE_IDENTITY()", "epId", EpId, "login", login);
         }
 
-        public static object Scalar(string sql)
+        /// <summary>
+        /// The test's own SQL, its values beside it as name, value pairs.
+        /// </summary>
+        public static object Scalar(string sql, params object[] parameters)
         {
-            return Db.ExecuteScalar(CommandType.Text, sql);
+            DbCommand cmd = Db.GetSqlStringCommand(sql);
+            for (int i = 0; i < parameters.Length; i += 2)
+            {
+                Db.AddInParameter(cmd, (string)parameters[i], parameters[i + 1] is int ? DbType.Int32 : DbType.AnsiString, parameters[i + 1]);
+            }
+            return Db.ExecuteScalar(cmd);
         }
 
         public NameValueCollection Form(params string[] pairs)
@@ -89,9 +94,9 @@ namespace Operation.Tests
         /// </summary>
         public int CustomerTypeRole(out int otId)
         {
-            otId = (int)Scalar("insert into objectType(epId,objectTypeId,otName,otType) values(" + EpId + ",'000001','客户',',1,');select SCOPE_IDENTITY()");
+            otId = (int)Scalar("insert into objectType(epId,objectTypeId,otName,otType) values(@epId,'000001','客户',',1,');select SCOPE_IDENTITY()", "epId", EpId);
             int rlId = Role("销售");
-            Scalar("insert into [right](epId,objectId,flag,rightFlag,rightTypeId) values(" + EpId + "," + rlId + ",1,4,'000001')");
+            Scalar("insert into [right](epId,objectId,flag,rightFlag,rightTypeId) values(@epId,@rlId,1,4,'000001')", "epId", EpId, "rlId", rlId);
             return rlId;
         }
 

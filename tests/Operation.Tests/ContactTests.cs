@@ -12,7 +12,8 @@ namespace Operation.Tests
 
         private int Customer(string name)
         {
-            return (int)Company.Scalar("insert into client(epId,clName,postCode,address,emId) values(" + c.EpId + ",'" + name + "','100000','北京'," + c.EmId + ");select SCOPE_IDENTITY()");
+            return (int)Company.Scalar("insert into client(epId,clName,postCode,address,emId) values(@epId,@name,'100000','北京',@emId);select SCOPE_IDENTITY()",
+                "epId", c.EpId, "name", name, "emId", c.EmId);
         }
 
         private NameValueCollection Form(int clId, string name, params string[] pairs)
@@ -26,7 +27,7 @@ namespace Operation.Tests
         private int Add(int clId, string name)
         {
             Assert.Equal(0, new LinkManManager(Form(clId, name)).Add(out string err));
-            return (int)Company.Scalar("select max(lmId) from linkman where epId=" + c.EpId);
+            return (int)Company.Scalar("select max(lmId) from linkman where epId=@epId", "epId", c.EpId);
         }
 
         [Fact]
@@ -47,7 +48,7 @@ namespace Operation.Tests
             tel["lName"] = " ";
             Assert.Equal(-1, new LinkManManager(tel).AddForTel(clId, out err));
             Assert.Equal("没有填写姓名", err);
-            Assert.Equal(2, Company.Scalar("select count(*) from linkman where clId=" + clId));
+            Assert.Equal(2, Company.Scalar("select count(*) from linkman where clId=@clId", "clId", clId));
             Assert.Equal(0, new LinkManManager(c.Form("lmId", lmId.ToString())).Delete(out err));
             Assert.Empty(mgr.GetDetailbyId(lmId).Tables[0].Rows);
         }
@@ -89,7 +90,7 @@ namespace Operation.Tests
             int clId = Customer("类型公司");
             Add(clId, "赵六");
             Add(Customer("无类型公司"), "钱七");
-            Company.Scalar("update client set objectTypeId='000001' where clId=" + clId);
+            Company.Scalar("update client set objectTypeId='000001' where clId=@clId", "clId", clId);
             c.CustomerTypeRole(out int otId);
             DataSet page = new LinkManManager(c.Login).GetListByConditionType(0, c.EpId, 0, 0, 10, 1, "", "", out int total);
             Assert.Equal(1, total);

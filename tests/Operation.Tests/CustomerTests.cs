@@ -39,7 +39,7 @@ namespace Operation.Tests
         [Fact]
         public void AddCustomerWithItsTypeAndExtraColumns()
         {
-            Company.Scalar("insert into constDefineCusSetting(epId,coTableField,coName,isExt) values(" + c.EpId + ",'extField1','级别',1)");
+            Company.Scalar("insert into constDefineCusSetting(epId,coTableField,coName,isExt) values(@epId,'extField1','级别',1)", "epId", c.EpId);
             int clId = Add("东方公司", "extField1", "A级");
             DataRow row = new CustomerManager(c.Login).GetDetailbyId(clId).Tables[0].Rows[0];
             Assert.Equal("东方公司", row["clName"]);
@@ -63,7 +63,7 @@ namespace Operation.Tests
         public void TrialTakesFiftyCustomersACompany()
         {
             Assert.True(CurConfigInfo.Instance.isTrialVer);
-            Company.Scalar("insert into client(epId,clName) select " + c.EpId + ",'客户'+cast(n as varchar) from generate_series(1,49) n");
+            Company.Scalar("insert into client(epId,clName) select @epId,'客户'+cast(n as varchar) from generate_series(1,49) n", "epId", c.EpId);
             Add("第五十");
             Assert.Equal(-1, new CustomerManager(Form("第五十一")).AddCustomer(out string err));
             Assert.Contains("试用版只能添加50个客户", err);
@@ -76,7 +76,7 @@ namespace Operation.Tests
         [Fact]
         public void UpdateCustomerWritesItsExtraColumns()
         {
-            Company.Scalar("insert into constDefineCusSetting(epId,coTableField,coName,isExt) values(" + c.EpId + ",'extField2','来源',1)");
+            Company.Scalar("insert into constDefineCusSetting(epId,coTableField,coName,isExt) values(@epId,'extField2','来源',1)", "epId", c.EpId);
             int clId = Add("旧名", "extField2", "展会");
             Assert.Equal(0, new CustomerManager(Form("新名", "clId", clId.ToString(), "extField2", "网络", "tel", "021-9999")).UpdateCustomer(out string err));
             DataRow row = new CustomerManager(c.Login).GetDetailbyId(clId).Tables[0].Rows[0];
@@ -88,9 +88,9 @@ namespace Operation.Tests
         [Fact]
         public void CustomerDetails()
         {
-            Company.Scalar("insert into constDefineCusSetting(epId,coTableField,isShowInAdd) values(" + c.EpId + ",'clName',1)");
-            Company.Scalar("insert into constDefineCusSetting(epId,coTableField,isShowInAdd) values(" + c.EpId + ",'Tel',1)");
-            Company.Scalar("insert into constDefineCusSetting(epId,coTableField,coName,isExt) values(" + c.EpId + ",'extField3','备用',1)");
+            Company.Scalar("insert into constDefineCusSetting(epId,coTableField,isShowInAdd) values(@epId,'clName',1)", "epId", c.EpId);
+            Company.Scalar("insert into constDefineCusSetting(epId,coTableField,isShowInAdd) values(@epId,'Tel',1)", "epId", c.EpId);
+            Company.Scalar("insert into constDefineCusSetting(epId,coTableField,coName,isExt) values(@epId,'extField3','备用',1)", "epId", c.EpId);
             int clId = Add("详情公司", "tel", "010-5555");
             var mgr = new CustomerManager(c.Login);
             Assert.Equal("a.clName,a.Tel", mgr.GetShowInAdd());
@@ -129,13 +129,15 @@ namespace Operation.Tests
             new CustomerManager(c.Form("clId", theirs.ToString())).WatchCustomer(out err);
             page = mgr.GetListByCondition(0, "myWatch", c.EpId, c.EmId, rlId, 10, 1, "", "", "", out total);
             Assert.Equal(theirs, page.Tables[0].Rows[0]["clId"]);
-            int schedule = (int)Company.Scalar("insert into schedule(epId,title) values(" + c.EpId + ",'拜访');select SCOPE_IDENTITY()");
-            Company.Scalar("insert into ObjectsRelation(epId,objectAId,objectAtype,objectBId,objectBtype) values(" + c.EpId + "," + schedule + ",'schedule'," + own + ",'client')");
+            int schedule = (int)Company.Scalar("insert into schedule(epId,title) values(@epId,'拜访');select SCOPE_IDENTITY()", "epId", c.EpId);
+            Company.Scalar("insert into ObjectsRelation(epId,objectAId,objectAtype,objectBId,objectBtype) values(@epId,@schedule,'schedule',@own,'client')",
+                "epId", c.EpId, "schedule", schedule, "own", own);
             page = mgr.GetListByCondition(0, "today", c.EpId, c.EmId, rlId, 10, 1, "", "", "", out total);
             Assert.Equal(own, page.Tables[0].Rows[0]["clId"]);
             mgr.GetListByCondition(0, "week", c.EpId, c.EmId, rlId, 10, 1, "", "", "", out total);
             Assert.Equal(1, total);
-            Company.Scalar("insert into linkman(epId,clId,LMName,Birthday) values(" + c.EpId + "," + theirs + ",'寿星',dateadd(day,1,dateadd(year,-30,getdate())))");
+            Company.Scalar("insert into linkman(epId,clId,LMName,Birthday) values(@epId,@clId,'寿星',dateadd(day,1,dateadd(year,-30,getdate())))",
+                "epId", c.EpId, "clId", theirs);
             page = mgr.GetListByCondition(0, "3dayBirthday", c.EpId, c.EmId, rlId, 10, 1, "", "", "", out total);
             Assert.Equal(theirs, page.Tables[0].Rows[0]["clId"]);
             Assert.Equal(1, total);
@@ -184,9 +186,9 @@ namespace Operation.Tests
             int clId = Add("关注");
             var form = c.Form("clId", clId.ToString());
             Assert.Equal(1, new CustomerManager(form).WatchCustomer(out string err));
-            Assert.Equal(1, Company.Scalar("select count(*) from ObjectsRelation where objectAtype='watcherId' and objectBId=" + clId));
+            Assert.Equal(1, Company.Scalar("select count(*) from ObjectsRelation where objectAtype='watcherId' and objectBId=@clId", "clId", clId));
             Assert.Equal(0, new CustomerManager(form).WatchCustomer(out err));
-            Assert.Equal(0, Company.Scalar("select count(*) from ObjectsRelation where objectAtype='watcherId' and objectBId=" + clId));
+            Assert.Equal(0, Company.Scalar("select count(*) from ObjectsRelation where objectAtype='watcherId' and objectBId=@clId", "clId", clId));
         }
 
         [Fact]
@@ -194,14 +196,14 @@ namespace Operation.Tests
         {
             int root = Add("总部");
             int branch = Add("分部");
-            Company.Scalar("update client set clTypeId='000001',child_number=1,child_count=1 where clId=" + root);
-            Company.Scalar("update client set clTypeId='000001100001',parentTypeId='000001' where clId=" + branch);
+            Company.Scalar("update client set clTypeId='000001',child_number=1,child_count=1 where clId=@clId", "clId", root);
+            Company.Scalar("update client set clTypeId='000001100001',parentTypeId='000001' where clId=@clId", "clId", branch);
             var mgr = new CustomerManager(c.Login);
             mgr.GetNewCurrentClassId(c.EpId, c.EmId, "000001", out int number, out int count, out string classId);
             Assert.Equal("000001100002", classId);
             Assert.Equal(1, count);
             Assert.Equal(1, number);
-            Company.Scalar("update client set parentTypeId='' where clId=" + root);
+            Company.Scalar("update client set parentTypeId='' where clId=@clId", "clId", root);
             Assert.Equal("000002", mgr.GetNewRootClassId(c.EpId, c.EmId));
             Assert.Equal(0, new CustomerManager(c.Form("emId", c.EmId.ToString(), "clId", "0")).GetCustomerByParent(out string err, out DataTable dt));
             Assert.Equal("分部", dt.Rows[0]["clName"]);
@@ -220,7 +222,7 @@ namespace Operation.Tests
         public void CustomerRightsOfARole()
         {
             int clId = Add("授权");
-            Company.Scalar("update client set clTypeId='000001100001',parentTypeId='000001' where clId=" + clId);
+            Company.Scalar("update client set clTypeId='000001100001',parentTypeId='000001' where clId=@clId", "clId", clId);
             var mgr = new CustomerManager(c.Login);
             Assert.False(mgr.SaveRoleRights(c.EpId, "user", 0, new ArrayList(), new ArrayList()));
             Assert.True(mgr.SaveRoleRights(c.EpId, "employee", c.EmId, new ArrayList { clId }, new ArrayList { "000001100001" }));
@@ -233,7 +235,7 @@ namespace Operation.Tests
             Assert.Empty(mgr.GetLimitRightClient(rlId, 0).Tables[0].Rows);
             Assert.True(mgr.CheckRightByRlId(c.EpId, rlId, "000001"));
             Assert.False(mgr.CheckRightByRlId(c.EpId, rlId + 1, "000001"));
-            Company.Scalar("insert into [right](epId,objectId,flag,rightFlag,rightId) values(" + c.EpId + "," + rlId + ",1,3,0)");
+            Company.Scalar("insert into [right](epId,objectId,flag,rightFlag,rightId) values(@epId,@rlId,1,3,0)", "epId", c.EpId, "rlId", rlId);
             Assert.Equal(0, mgr.GetCustomerOpAccess(rlId));
             mgr.SaveCustomerOpAccess(rlId, 1);
             Assert.Equal(1, mgr.GetCustomerOpAccess(rlId));
@@ -251,7 +253,7 @@ namespace Operation.Tests
             Assert.Equal(new object[] { "甲公司", "上海", "021-1111", "a@a.cn", "客户", "制造", "20", "2001-01-01", "一" },
                 new[] { sheet.Rows[2]["名称"], sheet.Rows[2]["地址"], sheet.Rows[2]["电话"], sheet.Rows[2]["公司邮箱"], sheet.Rows[2]["类型"],
                         sheet.Rows[2]["行业"], sheet.Rows[2]["公司人数"], sheet.Rows[2]["成立时间"], sheet.Rows[2]["备注"] });
-            Company.Scalar("insert into client(epId,clName) select " + c.EpId + ",'客户'+cast(n as varchar) from generate_series(1,45) n");
+            Company.Scalar("insert into client(epId,clName) select @epId,'客户'+cast(n as varchar) from generate_series(1,45) n", "epId", c.EpId);
             Assert.ThrowsAny<Exception>(() => new CustomerManager(c.Login).ImportExcel(c.EmId, c.EpId, file, "Sheet1"));
             Assert.Equal(48, new CustomerManager(c.Login).GetTotalCustomerByEp());
         }

@@ -14,7 +14,7 @@ namespace Operation.Tests
             int rlId = c.Role(board);
             var mgr = new BBS_rightManager(c.Login);
             BBS_RightInfo model = mgr.GetRightByBoard(board, c.EmId);
-            Assert.Equal(Company.Scalar("select ID from bbs_right where boardId=" + board), model.ID);
+            Assert.Equal(Company.Scalar("select ID from bbs_right where boardId=@board", "board", board), model.ID);
             Assert.Equal(rlId, model.RoleID);
             Assert.Equal(board, model.BoardID);
             Assert.True(model.IsShowBoard);

@@ -14,16 +14,16 @@ namespace Operation.Tests
             var c = new Company();
             int board = c.Board("讨论");
             int subject = c.Subject(board, "问题");
-            Assert.Equal(subject, Company.Scalar("select ParentID from BBS_Subject where ID=" + subject));
+            Assert.Equal(subject, Company.Scalar("select ParentID from BBS_Subject where ID=@id", "id", subject));
             int tom = c.AddEmployee(c.Login + "tom");
             int reply = c.Subject(board, "回答", subject, c.Login + "tom", tom);
-            Assert.Equal(subject, Company.Scalar("select ParentID from BBS_Subject where ID=" + reply));
-            string notice = (string)Company.Scalar("select content from Msg where receiverId=" + c.EmId);
+            Assert.Equal(subject, Company.Scalar("select ParentID from BBS_Subject where ID=@id", "id", reply));
+            string notice = (string)Company.Scalar("select content from Msg where receiverId=@emId", "emId", c.EmId);
             Assert.Contains("【讨论】", notice);
             Assert.Contains("问题", notice);
-            Assert.Equal(tom, Company.Scalar("select senderId from Msg where receiverId=" + c.EmId));
+            Assert.Equal(tom, Company.Scalar("select senderId from Msg where receiverId=@emId", "emId", c.EmId));
             c.Subject(board, "补充", subject);
-            Assert.Equal(1, Company.Scalar("select count(*) from Msg where receiverId=" + c.EmId));
+            Assert.Equal(1, Company.Scalar("select count(*) from Msg where receiverId=@emId", "emId", c.EmId));
         }
 
         [Fact]
@@ -166,7 +166,7 @@ namespace Operation.Tests
             Assert.Empty(mgr.GetSonSubjectByID(subject, board).Tables[0].Rows);
             Assert.Empty(att.GetAttachmentsByObject("BBS_Subject", reply.ToString()).Tables[0].Rows);
             int single = c.Subject(board, "单帖");
-            Company.Scalar("update BBS_Subject set ParentID=0 where ID=" + single);
+            Company.Scalar("update BBS_Subject set ParentID=0 where ID=@id", "id", single);
             mgr.Delete(single, board, out files, att);
             Assert.Empty(mgr.GetSubjectByID(single.ToString(), board.ToString()).Tables[0].Rows);
         }
