@@ -53,14 +53,13 @@ create table client (
     PostCode text, Address text, Homepage text, Tel text, Fax text, Email text,
     Field1 text, Field2 text, Field3 text, Field4 text, Field5 text, Field6 text,
     Field7 text, Field8 text, Field9 text, Field10 text, Field11 text,
-    extField1 text, extField2 text, extField3 text, extField4 text, extField5 text,
+    extField1 text,
     emId int,
     objectTypeId text,
     clTypeId text,
     parentTypeId text,
     child_number int not null default 0,
-    child_count int not null default 0,
-    createDate timestamp not null default getdate()
+    child_count int not null default 0
 );
 
 -- The fields of a table (coTable) that a company shows; isExt marks its extra columns.
@@ -69,7 +68,6 @@ create table constDefineCusSetting (
     epId int not null,
     coTable text not null default 'client',
     coTableField text not null,
-    coName text,
     isShowInAdd int not null default 0,
     isExt int not null default 0
 );
@@ -95,7 +93,6 @@ create table ObjectsRelation (
 create table schedule (
     scId int generated always as identity primary key,
     epId int not null,
-    title text,
     createDate timestamp not null default getdate()
 );
 
@@ -135,15 +132,13 @@ create table AttachInfo (
 );
 
 create table Msg (
-    msgId int generated always as identity primary key,
     epId int not null,
     type text, sourceType text,
     senderId int, senderName text,
     receiverId int not null,
     isMobile int not null default 0,
     isAttach int not null default 0,
-    content text,
-    createTime timestamp not null default getdate()
+    content text
 );
 
 create table BBS_Theme (
@@ -204,8 +199,7 @@ create table BBS_Vote (
 
 create table BBS_VoteInfo (
     ID int generated always as identity primary key,
-    subjectID int, VoterID int, voteIds text,
-    createTime timestamp not null default getdate()
+    subjectID int, VoterID int
 );
 
 create table BBS_VoteAccess (
@@ -500,20 +494,15 @@ $$;
 
 create function spBBS_PutVote(p_subjectId int, p_voterId int, p_voteIds text) returns void language sql as $$
     update BBS_Vote set VoteCount = VoteCount + 1 where SubjectID = p_subjectId and ID in (select id from id_list(p_voteIds) id);
-    insert into BBS_VoteInfo (subjectID, VoterID, voteIds) values (p_subjectId, p_voterId, p_voteIds);
+    insert into BBS_VoteInfo (subjectID, VoterID) values (p_subjectId, p_voterId);
 $$;
 
 ---------------------------------------------------------------- customers
 
--- Deletes a customer of the company with its contacts, notes and relations; ErrCode -1 when
--- there is no such customer.
+-- Deletes a customer of the company; ErrCode -1 when there is no such customer.
 create function spCRM_DeleteCustomer(epId int, clId int, out ErrCode int, out chvErrMsg text) language plpgsql as $$
 #variable_conflict use_variable
 begin
-    delete from linkman l where l.clId = clId and l.epId = epId;
-    delete from NoteInfo n where n.clId = clId and n.epId = epId;
-    delete from rightClient r where r.clId = clId and r.epId = epId;
-    delete from ObjectsRelation o where o.objectBtype = 'client' and o.objectBId = clId and o.epId = epId;
     delete from client c where c.clId = clId and c.epId = epId;
     if found then
         ErrCode := 0;

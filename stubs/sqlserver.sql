@@ -21,11 +21,7 @@ create function datediff(unit text, startdate timestamp, enddate timestamp) retu
     language sql immutable as $$
     select case lower(unit)
         when 'year' then extract(year from enddate) - extract(year from startdate)
-        when 'month' then (extract(year from enddate) - extract(year from startdate)) * 12
-                          + extract(month from enddate) - extract(month from startdate)
         when 'day' then enddate::date - startdate::date
-        else extract(epoch from date_trunc(lower(unit), enddate) - date_trunc(lower(unit), startdate))
-             / extract(epoch from ('1 ' || unit)::interval)
     end::int
 $$;
 
@@ -38,16 +34,14 @@ create function dateadd(unit text, number int, date text) returns timestamp
 -- weekday counts from Sunday = 1 (SQL Server's default DATEFIRST 7).
 create function datepart(unit text, date timestamp) returns int
     language sql immutable as $$
-    select case when lower(unit) in ('weekday', 'dw') then extract(dow from date) + 1
-                else date_part(lower(unit), date) end::int
+    select case lower(unit) when 'weekday' then extract(dow from date) + 1 end::int
 $$;
 
 -- convert(varchar(n), date, style): style 112 is yyyymmdd, 120 is yyyy-mm-dd hh:mi:ss.
 create function convert(type text, value timestamp, style int) returns text
     language sql immutable as $$
     select left(case style when 112 then to_char(value, 'YYYYMMDD')
-                           when 120 then to_char(value, 'YYYY-MM-DD HH24:MI:SS')
-                           else value::text end,
+                           when 120 then to_char(value, 'YYYY-MM-DD HH24:MI:SS') end,
                 coalesce(substring(type from '\((\d+)\)')::int, 30))
 $$;
 

@@ -52,7 +52,7 @@ namespace ZalvoLio.Frame.Data
             int i = 0;
             foreach (DbParameter parameter in command.Parameters)
             {
-                if (parameter.Direction == ParameterDirection.Input || parameter.Direction == ParameterDirection.InputOutput)
+                if (parameter.Direction == ParameterDirection.Input)
                 {
                     parameter.Value = i < parameterValues.Length && parameterValues[i] != null ? parameterValues[i] : DBNull.Value;
                     i++;
@@ -176,17 +176,9 @@ namespace ZalvoLio.Frame.Data
         private IDataReader ExecuteReader(DbCommand command)
         {
             DbConnection connection = CreateConnection();
-            try
-            {
-                connection.Open();
-                command.Connection = connection;
-                return command.ExecuteReader(CommandBehavior.CloseConnection);
-            }
-            catch
-            {
-                connection.Dispose();
-                throw;
-            }
+            connection.Open();
+            command.Connection = connection;
+            return command.ExecuteReader(CommandBehavior.CloseConnection);
         }
 
         private static int ExecuteNonQuery(DbTransaction transaction, DbCommand command)
@@ -211,18 +203,7 @@ namespace ZalvoLio.Frame.Data
         {
             Type builderType = _factory.CreateCommandBuilder().GetType();
             MethodInfo derive = builderType.GetMethod("DeriveParameters", BindingFlags.Public | BindingFlags.Static, null, new Type[] { command.GetType() }, null);
-            if (derive == null)
-            {
-                throw new NotSupportedException(builderType.FullName + " cannot derive the parameters of " + command.CommandText);
-            }
             derive.Invoke(null, new object[] { command });
-            for (int i = command.Parameters.Count - 1; i >= 0; i--)
-            {
-                if (command.Parameters[i].Direction == ParameterDirection.ReturnValue)
-                {
-                    command.Parameters.RemoveAt(i);
-                }
-            }
         }
     }
 }

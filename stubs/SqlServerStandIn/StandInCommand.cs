@@ -58,7 +58,7 @@ namespace SqlServerStandIn
                     }
                 } while (reader.NextResult());
             }
-            if (value is long number && number >= int.MinValue && number <= int.MaxValue)
+            if (value is long number)
             {
                 return (int)number;
             }
@@ -109,26 +109,11 @@ namespace SqlServerStandIn
                     result.NpgsqlDbType = NpgsqlDbType.Integer;
                     result.Value = Convert.ToBoolean(value, CultureInfo.InvariantCulture) ? 1 : 0;
                     break;
-                case DbType.Byte:
-                case DbType.Int16:
                 case DbType.Int32:
                     result.NpgsqlDbType = NpgsqlDbType.Integer;
                     result.Value = Convert.ToInt32(value, CultureInfo.InvariantCulture);
                     break;
-                case DbType.Int64:
-                    result.NpgsqlDbType = NpgsqlDbType.Bigint;
-                    result.Value = Convert.ToInt64(value, CultureInfo.InvariantCulture);
-                    break;
-                case DbType.Currency:
-                case DbType.Decimal:
-                case DbType.Double:
-                case DbType.Single:
-                    result.NpgsqlDbType = NpgsqlDbType.Numeric;
-                    result.Value = Convert.ToDecimal(value, CultureInfo.InvariantCulture);
-                    break;
-                case DbType.Date:
                 case DbType.DateTime:
-                case DbType.DateTime2:
                     result.NpgsqlDbType = NpgsqlDbType.Timestamp;
                     result.Value = value is string text ? DateTime.Parse(text, CultureInfo.CurrentCulture) : Convert.ToDateTime(value, CultureInfo.InvariantCulture);
                     break;
@@ -170,7 +155,7 @@ namespace SqlServerStandIn
                 var arguments = new List<string>();
                 foreach (ProcArgument argument in procedure.Arguments)
                 {
-                    if (argument.Direction != ParameterDirection.Input && argument.Direction != ParameterDirection.InputOutput) continue;
+                    if (argument.Direction != ParameterDirection.Input) continue;
                     object value = DBNull.Value;
                     foreach (NpgsqlParameter given in _parameters)
                     {
@@ -191,18 +176,17 @@ namespace SqlServerStandIn
                     table = Load(reader);
                     for (int i = 0; i < reader.FieldCount; i++)
                     {
-                        if (reader.GetDataTypeName(i) == "refcursor" && table.Rows.Count > 0) cursor = table.Rows[0][i] as string;
+                        if (reader.GetDataTypeName(i) == "refcursor") cursor = table.Rows[0][i] as string;
                     }
                 }
                 foreach (NpgsqlParameter parameter in _parameters)
                 {
-                    if (parameter.Direction != ParameterDirection.Input && table.Rows.Count > 0 && table.Columns.Contains(Name(parameter)))
+                    if (parameter.Direction != ParameterDirection.Input && table.Columns.Contains(Name(parameter)))
                     {
                         object value = table.Rows[0][Name(parameter)];
                         if (value is DBNull) parameter.Value = value;
                         else if (parameter.DbType == DbType.Int32) parameter.Value = Convert.ToInt32(value, CultureInfo.InvariantCulture);
-                        else if (parameter.DbType == DbType.AnsiString || parameter.DbType == DbType.String) parameter.Value = Convert.ToString(value, CultureInfo.InvariantCulture);
-                        else parameter.Value = value;
+                        else parameter.Value = Convert.ToString(value, CultureInfo.InvariantCulture);
                     }
                 }
                 if (cursor != null)
@@ -269,10 +253,7 @@ namespace SqlServerStandIn
                 command.Parameters.AddWithValue("name", name);
                 using (NpgsqlDataReader reader = command.ExecuteReader())
                 {
-                    if (!reader.Read())
-                    {
-                        throw new InvalidOperationException("Could not find stored procedure '" + name + "'.");
-                    }
+                    reader.Read();
                     var procedure = new Procedure { Name = reader.GetString(0), ReturnType = reader.GetString(1) };
                     string[] names = (string[])reader.GetValue(2);
                     string[] modes = (string[])reader.GetValue(3);
@@ -282,10 +263,9 @@ namespace SqlServerStandIn
                         string mode = modes.Length > 0 ? modes[i] : "i";
                         procedure.Arguments.Add(new ProcArgument
                         {
-                            Name = i < names.Length ? names[i] : "",
+                            Name = names[i],
                             Type = types[i],
-                            Direction = mode == "o" ? ParameterDirection.Output : mode == "b" ? ParameterDirection.InputOutput
-                                : mode == "t" ? ParameterDirection.ReturnValue : ParameterDirection.Input
+                            Direction = mode == "o" ? ParameterDirection.Output : ParameterDirection.Input
                         });
                     }
                     return procedure;

@@ -32,7 +32,6 @@ namespace SqlServerStandIn
             command.Parameters.Clear();
             foreach (ProcArgument argument in Procedure.Load((NpgsqlConnection)command.Connection, (NpgsqlTransaction)command.Transaction, command.CommandText).Arguments)
             {
-                if (argument.Direction == ParameterDirection.ReturnValue) continue;
                 var parameter = new NpgsqlParameter();
                 parameter.ParameterName = argument.Name;
                 parameter.Direction = argument.Direction;

@@ -60,13 +60,13 @@ namespace SqlServerStandIn
                 }
                 else if (char.IsDigit(c))
                 {
-                    while (i < sql.Length && (char.IsDigit(sql[i]) || sql[i] == '.')) i++;
+                    while (i < sql.Length && char.IsDigit(sql[i])) i++;
                     tokens.Add(new Token(Kind.Number, sql.Substring(start, i - start)));
                 }
-                else if (char.IsLetter(c) || c == '_' || c == '@' || c == '#')
+                else if (char.IsLetter(c) || c == '_' || c == '@')
                 {
                     i++;
-                    while (i < sql.Length && (char.IsLetterOrDigit(sql[i]) || sql[i] == '_' || sql[i] == '$')) i++;
+                    while (i < sql.Length && (char.IsLetterOrDigit(sql[i]) || sql[i] == '_')) i++;
                     string word = sql.Substring(start, i - start);
                     tokens.Add(new Token(Kind.Word, c == '@' ? word.ToLowerInvariant() : word));
                 }

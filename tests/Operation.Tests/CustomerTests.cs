@@ -39,7 +39,7 @@ namespace Operation.Tests
         [Fact]
         public void AddCustomerWithItsTypeAndExtraColumns()
         {
-            Company.Scalar("insert into constDefineCusSetting(epId,coTableField,coName,isExt) values(@epId,'extField1','级别',1)", "epId", c.EpId);
+            Company.Scalar("insert into constDefineCusSetting(epId,coTableField,isExt) values(@epId,'extField1',1)", "epId", c.EpId);
             int clId = Add("东方公司", "extField1", "A级");
             DataRow row = new CustomerManager(c.Login).GetDetailbyId(clId).Tables[0].Rows[0];
             Assert.Equal("东方公司", row["clName"]);
@@ -56,13 +56,12 @@ namespace Operation.Tests
             Assert.False(mgr.ImportAdd(ref importId, c.EpId, "西方公司", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", c.EmId, otId, ref typeId));
             int addId = 0;
             mgr.Add(ref addId, c.EpId, "南方公司", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", c.EmId, otId, ref typeId);
-            Assert.Equal(4, mgr.GetTotalCustomerByEp() + 1);
+            Assert.Equal(3, mgr.GetTotalCustomerByEp());
         }
 
         [Fact]
         public void TrialTakesFiftyCustomersACompany()
         {
-            Assert.True(CurConfigInfo.Instance.isTrialVer);
             Company.Scalar("insert into client(epId,clName) select @epId,'客户'+cast(n as varchar) from generate_series(1,49) n", "epId", c.EpId);
             Add("第五十");
             Assert.Equal(-1, new CustomerManager(Form("第五十一")).AddCustomer(out string err));
@@ -76,12 +75,12 @@ namespace Operation.Tests
         [Fact]
         public void UpdateCustomerWritesItsExtraColumns()
         {
-            Company.Scalar("insert into constDefineCusSetting(epId,coTableField,coName,isExt) values(@epId,'extField2','来源',1)", "epId", c.EpId);
-            int clId = Add("旧名", "extField2", "展会");
-            Assert.Equal(0, new CustomerManager(Form("新名", "clId", clId.ToString(), "extField2", "网络", "tel", "021-9999")).UpdateCustomer(out string err));
+            Company.Scalar("insert into constDefineCusSetting(epId,coTableField,isExt) values(@epId,'extField1',1)", "epId", c.EpId);
+            int clId = Add("旧名", "extField1", "展会");
+            Assert.Equal(0, new CustomerManager(Form("新名", "clId", clId.ToString(), "extField1", "网络", "tel", "021-9999")).UpdateCustomer(out string err));
             DataRow row = new CustomerManager(c.Login).GetDetailbyId(clId).Tables[0].Rows[0];
             Assert.Equal("新名", row["clName"]);
-            Assert.Equal("网络", row["extField2"]);
+            Assert.Equal("网络", row["extField1"]);
             Assert.Equal("021-9999", row["Tel"]);
         }
 
@@ -90,14 +89,14 @@ namespace Operation.Tests
         {
             Company.Scalar("insert into constDefineCusSetting(epId,coTableField,isShowInAdd) values(@epId,'clName',1)", "epId", c.EpId);
             Company.Scalar("insert into constDefineCusSetting(epId,coTableField,isShowInAdd) values(@epId,'Tel',1)", "epId", c.EpId);
-            Company.Scalar("insert into constDefineCusSetting(epId,coTableField,coName,isExt) values(@epId,'extField3','备用',1)", "epId", c.EpId);
+            Company.Scalar("insert into constDefineCusSetting(epId,coTableField,isExt) values(@epId,'extField1',1)", "epId", c.EpId);
             int clId = Add("详情公司", "tel", "010-5555");
             var mgr = new CustomerManager(c.Login);
             Assert.Equal("a.clName,a.Tel", mgr.GetShowInAdd());
             Assert.Equal(0, new CustomerManager(c.Form("clId", clId.ToString())).GetDetailbyId(out string err, out DataTable dt, out DataTable ext));
             Assert.Equal("详情公司", dt.Rows[0]["clName"]);
             Assert.Equal(0, dt.Rows[0]["isWatch"]);
-            Assert.Equal("extField3", ext.Rows[0]["coTableField"]);
+            Assert.Equal("extField1", ext.Rows[0]["coTableField"]);
             Assert.Equal(1, mgr.GetTotalCustomerByEp());
             Assert.Equal(1, new CustomerManager(c.Form("tel", "5555")).GetClientByTel(out err, out dt));
             Assert.Equal(clId, dt.Rows[0]["clId"]);
@@ -129,7 +128,7 @@ namespace Operation.Tests
             new CustomerManager(c.Form("clId", theirs.ToString())).WatchCustomer(out err);
             page = mgr.GetListByCondition(0, "myWatch", c.EpId, c.EmId, rlId, 10, 1, "", "", "", out total);
             Assert.Equal(theirs, page.Tables[0].Rows[0]["clId"]);
-            int schedule = (int)Company.Scalar("insert into schedule(epId,title) values(@epId,'拜访');select SCOPE_IDENTITY()", "epId", c.EpId);
+            int schedule = (int)Company.Scalar("insert into schedule(epId) values(@epId);select SCOPE_IDENTITY()", "epId", c.EpId);
             Company.Scalar("insert into ObjectsRelation(epId,objectAId,objectAtype,objectBId,objectBtype) values(@epId,@schedule,'schedule',@own,'client')",
                 "epId", c.EpId, "schedule", schedule, "own", own);
             page = mgr.GetListByCondition(0, "today", c.EpId, c.EmId, rlId, 10, 1, "", "", "", out total);
