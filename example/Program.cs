@@ -28,10 +28,7 @@ object Scalar(string sql, params object[] parameters)
 // The login module, not part of this project, makes the company's logins.
 foreach (string login in new[] { "admin", "tom" })
 {
-    DbCommand cmd = db.GetSqlStringCommand("insert into employee(epId,emName,loginName) values(@epId,@loginName,@loginName)");
-    db.AddInParameter(cmd, "epId", DbType.Int32, epId);
-    db.AddInParameter(cmd, "loginName", DbType.AnsiString, login);
-    db.ExecuteNonQuery(cmd);
+    Scalar("insert into employee(epId,emName,loginName) values(@epId,@loginName,@loginName)", "epId", epId, "loginName", login);
 }
 var boards = new BoardManager("admin");
 int adminId = boards.LoginId, tomId = new BoardManager("tom").LoginId;
