@@ -304,7 +304,7 @@ namespace Operation.BBS
 		public bool GetListHasSonByBoard(int boardId)
 		{
             string strSql = "select child_number from BBS_Board where Id=" + boardId + " and epId=" + EpId;
-			if ((int)DBConnection.ExecuteScalar(CommandType.Text, strSql) > 0)
+			if (Convert.ToInt32(DBConnection.ExecuteScalar(CommandType.Text, strSql)) > 0)
 			{
 				return true;
 			}
@@ -381,6 +381,7 @@ namespace Operation.BBS
 				catch
 				{
 					tran.Rollback();
+					throw;
 				}
 			}
 		}

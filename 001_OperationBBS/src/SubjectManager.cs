@@ -2,6 +2,7 @@ using System;
 using System.Collections.Specialized;
 using System.Data;
 using System.Data.Common;
+using System.Net;
 using System.Text;
 using ZalvoLio.Frame.Data;
 using Operation.AttachMent;
@@ -95,7 +96,7 @@ namespace Operation.BBS
             {
                 fldname = " a.*,t.boardName ";
                 strFrom =
-                    " bbs_subject a join (select a.*,b.name as boardName from bbs_subject a join bbs_board b on b.Id=a.boardId join bbs_right c on c.boardId=b.Id and isShowBoard=1 and isShowTitle=1 join role d on d.rlId=c.roleId join roleUser e on e.rlId=d.rlId and e.emId=1"
+                    " bbs_subject a join (select a.*,b.name as boardName from bbs_subject a join bbs_board b on b.Id=a.boardId join bbs_right c on c.boardId=b.Id and isShowBoard=1 and isShowTitle=1 join role d on d.rlId=c.roleId join roleUser e on e.rlId=d.rlId and e.emId=" + emId + " and a.epId=" + epId
                     ;
                 strWhere =
                     "where 1=1 and (a.parentId<>a.Id) and datediff(day,createTime,getdate())=0) as t on a.Id=t.parentId and a.parentId=a.Id order by a.Id desc";
@@ -307,8 +308,8 @@ namespace Operation.BBS
                         string boardName = "";
                         var mgr = new BoardManager(DbUserId);
                         boardName = mgr.GetBoardNameById(Convert.ToInt32(boardID));
-                        model.Content = "回复通知：<br>" + userName + " 于 " + DateTime.Now.ToShortTimeString() + " 在【" + boardName +
-                                        "】针对文章——“" + dr["name"] + " ”发表了回复文章——“" + artic + " ”，<br>内容引文：<br>" + content1 +
+                        model.Content = "回复通知：<br>" + WebUtility.HtmlEncode(userName) + " 于 " + DateTime.Now.ToShortTimeString() + " 在【" + WebUtility.HtmlEncode(boardName) +
+                                        "】针对文章——“" + WebUtility.HtmlEncode(dr["name"].ToString()) + " ”发表了回复文章——“" + WebUtility.HtmlEncode(artic) + " ”，<br>内容引文：<br>" + WebUtility.HtmlEncode(content1) +
                                         "<br><a href=\"javascript:OpenParent('BBS/Subject_Detail.aspx?boardID=" + boardID +
                                         "&SubjectID=" + parentId +
                                         "&');\"><img src=\"../images/msg/view.gif\"  style=\"border:0px\"/>点击查看</a>";
@@ -493,7 +494,7 @@ namespace Operation.BBS
         {
             return
                 DBConnection.ExecuteNonQuery(CommandType.Text, "update bbs_subject set boardId=" + destBoardID + " where boardId=" +
-                                             sourceBoardID + " and Id=" + subjectID + " and epId=" + EpId);
+                                             sourceBoardID + " and (Id=" + subjectID + " or parentId=" + subjectID + ") and epId=" + EpId);
         }
     }
 }

@@ -18,16 +18,10 @@ namespace Operation.Tests
         public static readonly Database Db;
         private static int _next = 100;
 
-        /// <summary>
-        /// Made first on the new database, so that its employee is emId 1.
-        /// </summary>
-        public static readonly Company First;
-
         static Company()
         {
             DbProviderFactories.RegisterFactory(CurConfigInfo.Instance.ProviderName, SqlServerStandIn.StandInFactory.Instance);
             Db = new Database(CurConfigInfo.Instance.ConnectionString, CurConfigInfo.Instance.ProviderName);
-            First = new Company();
         }
 
         public readonly int EpId;

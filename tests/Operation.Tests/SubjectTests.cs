@@ -16,11 +16,12 @@ namespace Operation.Tests
             int subject = c.Subject(board, "问题");
             Assert.Equal(subject, Company.Scalar("select ParentID from BBS_Subject where ID=@id", "id", subject));
             int tom = c.AddEmployee(c.Login + "tom");
-            int reply = c.Subject(board, "回答", subject, c.Login + "tom", tom);
+            int reply = c.Subject(board, "<b>回答</b>", subject, c.Login + "tom", tom);
             Assert.Equal(subject, Company.Scalar("select ParentID from BBS_Subject where ID=@id", "id", reply));
             string notice = (string)Company.Scalar("select content from Msg where receiverId=@emId", "emId", c.EmId);
             Assert.Contains("【讨论】", notice);
             Assert.Contains("问题", notice);
+            Assert.Contains("&lt;b&gt;回答&lt;/b&gt;", notice);
             Assert.Equal(tom, Company.Scalar("select senderId from Msg where receiverId=@emId", "emId", c.EmId));
             c.Subject(board, "补充", subject);
             Assert.Equal(1, Company.Scalar("select count(*) from Msg where receiverId=@emId", "emId", c.EmId));
@@ -75,7 +76,7 @@ namespace Operation.Tests
         [Fact]
         public void TodayReplyListsTheSubjectsRepliedToToday()
         {
-            Company c = Company.First;
+            var c = new Company();
             int board = c.Board("今日");
             c.Role(board, "今日");
             int subject = c.Subject(board, "有回复");
@@ -146,9 +147,11 @@ namespace Operation.Tests
             int from = c.Board("源");
             int to = c.Board("目标");
             int subject = c.Subject(from, "搬家");
+            c.Subject(from, "跟帖", subject);
             var mgr = new SubjectManager(c.Login);
-            Assert.Equal(1, mgr.MoveSubjects(subject, from, to));
+            Assert.Equal(2, mgr.MoveSubjects(subject, from, to));
             Assert.Single(mgr.GetSubjectByID(subject.ToString(), to.ToString()).Tables[0].Rows);
+            Assert.Equal(2, mgr.GetSubjectDetail(subject, to, c.EpId).Tables[0].Rows.Count);
             Assert.Equal(0, new SubjectManager(new Company().Login).MoveSubjects(subject, to, from));
         }
 
