@@ -32,7 +32,7 @@ namespace Operation.UserInfo
         //按角色名称返回角色ID
         public int GetIdByRlName(int epId,string roleName)
         {
-            return (int)DBConnection.ExecuteScalar(CommandType.Text, "select top 1 rlId from role where epId=" + epId + " and roleName='" + (roleName ?? "").Replace("'", "''") +"'");
+            return Convert.ToInt32(DBConnection.ExecuteScalar(CommandType.Text, "select top 1 rlId from role where epId=" + epId + " and roleName='" + (roleName ?? "").Replace("'", "''") +"'"));
         }
 
         /// <summary>
@@ -261,7 +261,7 @@ namespace Operation.UserInfo
             {
                 while (reader.Read())
                 {
-                    isShowAll = Convert.ToBoolean(reader["isShowAll"]);
+                    isShowAll |= Convert.ToBoolean(reader["isShowAll"]);
                 }
             }
 

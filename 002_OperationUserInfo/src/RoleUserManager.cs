@@ -122,30 +122,37 @@ namespace Operation.UserInfo
         {
             if(rlId==0|| emIds.Length<1)
                 return false;
-            try
+            using (DbConnection connection = DBConnection.CreateConnection())
             {
-                ////删除原来的
-
-                DBConnection.ExecuteNonQuery(CommandType.Text, "delete from roleUser where epId=" + epId + " and rlId=" + rlId);
-
-                //插入用户指向
-                string[] emId=emIds.Split(',');
-                for (int i = 0; i < emId.Length; i++)
+                connection.Open();
+                DbTransaction tran = connection.BeginTransaction();
+                try
                 {
+                    ////删除原来的
 
-                    if (!string.IsNullOrEmpty(emId[i]))
+                    DBConnection.ExecuteNonQuery(tran, CommandType.Text, "delete from roleUser where epId=" + epId + " and rlId=" + rlId);
+
+                    //插入用户指向
+                    string[] emId=emIds.Split(',');
+                    for (int i = 0; i < emId.Length; i++)
                     {
-                        DBConnection.ExecuteNonQuery(CommandType.Text, "insert into roleUser(epId,emId,rlId) values(" + epId + "," + Convert.ToInt32(emId[i]) + "," + rlId + ")");
+
+                        if (!string.IsNullOrEmpty(emId[i]))
+                        {
+                            DBConnection.ExecuteNonQuery(tran, CommandType.Text, "insert into roleUser(epId,emId,rlId) values(" + epId + "," + Convert.ToInt32(emId[i]) + "," + rlId + ")");
+                        }
+
                     }
 
+                    tran.Commit();
+                    return true;
                 }
-
-                return true;
+                catch
+                {
+                    tran.Rollback();
+                    return false;
+                }
             }
-            catch
-            {
-                return false;
-            }               
         }
 
     }

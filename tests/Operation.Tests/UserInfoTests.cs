@@ -64,6 +64,7 @@ namespace Operation.Tests
             int rlId = mgr.GetIdByRlName(c.EpId, "审核");
             DataRow right = mgr.GetAuditRight(c.EpId, rlId).Tables[0].Rows[0];
             Assert.Equal(1, right["isShare"]);
+            new RoleUserManager(c.Login).AddRoleUser(c.EpId, mgr.Add(c.EpId, "普通"), c.EmId.ToString());
             Assert.True(mgr.GetAuditRightByRole(c.EpId, c.EmId));
             string shareId = right["isShareId"].ToString();
             Assert.Equal(0, new RoleManager(c.Form("rlId", rlId.ToString(), "isShareId", shareId, "isShare", "0")).SaveEditRoleRight(out err));
@@ -82,6 +83,7 @@ namespace Operation.Tests
             int second = new RoleManager(c.Login).Add(c.EpId, "组长");
             var mgr = new RoleUserManager(c.Login);
             Assert.True(mgr.AddRoleUser(c.EpId, rlId, c.EmId + "," + other + ","));
+            Assert.False(mgr.AddRoleUser(c.EpId, rlId, other + ",x"));
             Assert.Equal(2, mgr.GetbyRlId(c.EpId, rlId).Tables[0].Rows.Count);
             Assert.False(mgr.AddRoleUser(c.EpId, 0, c.EmId.ToString()));
             mgr.UpdateRole(c.EpId, rlId, other.ToString());
