@@ -317,7 +317,7 @@ namespace Operation.Customer
 		/// <returns></returns>
 		public string GetNewRootClassId(int epId,int emId)
 		{
-			string sqlQuery="select max(cast(replace(clTypeId,'0','') as int))+1 as classId from client where parentTypeId is null or parentTypeId='' and len(clTypeId)="+MinClassIdLength+" and epId="+EpId;
+			string sqlQuery="select isnull(max(cast(clTypeId as int)),0)+1 as classId from client where (parentTypeId is null or parentTypeId='') and len(clTypeId)="+MinClassIdLength+" and epId="+EpId;
 			int newchildNumber=(int)DBConnection.ExecuteScalar(CommandType.Text,sqlQuery);
 			string newchild_id="";
 			if(MinClassIdLength-newchild_id.Length!=0)
@@ -676,7 +676,7 @@ namespace Operation.Customer
 
 			strFrom=strFrom+strWhere+") as k ";
 
-			strWhere="where k.clId not in (select clId from rightClient where epId="+epId+" and rlId="+rlId+" and accessLevel=0) order by k.clId desc";
+			strWhere="where k.clId not in (select clId from rightClient where epId="+epId+" and rlId="+rlId+" and accessLevel=0)";
 			//排序
 			if(strOrder=="" && strWhere.IndexOf("order by")<0)
 			{
@@ -756,7 +756,7 @@ namespace Operation.Customer
 		{
 			DataSet dsShow=base.DBConnection.ExecuteDataSet(CommandType.Text,"select coTableField from constDefineCusSetting where isShowInAdd=1 and epId="+EpId+" order by id");
 			string strShowCom="";
-			if(dsShow!=null)
+			if(dsShow.Tables[0].Rows.Count>0)
 			{
 				foreach(DataRow dr in dsShow.Tables[0].Rows)
 				{
@@ -888,7 +888,7 @@ namespace Operation.Customer
 			string sql="";
 			if(parentTypeId==null||parentTypeId=="")
 			{
-				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isnull(rightId,0) as rightId from client a left join [right] b on a.clId=b.rightId where parentTypeId is null or parentTypeId='' and clTypeId='"+RootDefaultId+"' and emId="+emId+" and a.epId="+epId +" and a.child_number>0";
+				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isnull(rightId,0) as rightId from client a left join [right] b on a.clId=b.rightId where (parentTypeId is null or parentTypeId='') and clTypeId='"+RootDefaultId+"' and emId="+emId+" and a.epId="+epId +" and a.child_number>0";
 			}
 			else
 			{
@@ -906,7 +906,7 @@ namespace Operation.Customer
 			string sql="";
 			if(parentTypeId==null||parentTypeId=="")
 			{
-				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isnull(rightId,0) as rightId,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId where parentTypeId is null or parentTypeId='' and clTypeId='"+RootDefaultId+"' and emId="+emId+" and a.epId="+epId ;
+				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isnull(rightId,0) as rightId,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId where (parentTypeId is null or parentTypeId='') and clTypeId='"+RootDefaultId+"' and emId="+emId+" and a.epId="+epId ;
 			}
 			else
 			{
@@ -925,7 +925,7 @@ namespace Operation.Customer
 			string sql="";
 			if(parentTypeId==null||parentTypeId=="")
 			{
-				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId and b.flag=1 and b.rightFlag=1 left join role c on c.rlId=b.objectId and c.rlId="+rlId+" where parentTypeId is null or parentTypeId='' and clTypeId='"+RootDefaultId+"' and a.epId="+epId ;
+				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId and b.flag=1 and b.rightFlag=1 left join role c on c.rlId=b.objectId and c.rlId="+rlId+" where (parentTypeId is null or parentTypeId='') and clTypeId='"+RootDefaultId+"' and a.epId="+epId ;
 			}
 			else
 			{
@@ -943,7 +943,7 @@ namespace Operation.Customer
 			string sql="";
 			if(parentTypeId==null||parentTypeId=="")
 			{
-				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId and b.flag=0 and b.rightFlag=1 and b.objectId="+emId+" where parentTypeId is null or parentTypeId='' and clTypeId='"+RootDefaultId+"' and a.epId="+epId ;
+				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId and b.flag=0 and b.rightFlag=1 and b.objectId="+emId+" where (parentTypeId is null or parentTypeId='') and clTypeId='"+RootDefaultId+"' and a.epId="+epId ;
 			}
 			else
 			{
@@ -1092,7 +1092,7 @@ namespace Operation.Customer
 				
 				try
 				{		
-					this.DBConnection.ExecuteNonQuery(CommandType.Text,"delete from [right] where objectId="+objectId+" and epId="+epId+" and flag="+flag+" and rightflag=1");
+					this.DBConnection.ExecuteNonQuery(myTrans,CommandType.Text,"delete from [right] where objectId="+objectId+" and epId="+epId+" and flag="+flag+" and rightflag=1");
 				
 					//对客户插入记录
                     for(int i=0;i<clIds.Count;i++)
@@ -1102,7 +1102,7 @@ namespace Operation.Customer
 						{
 							StringBuilder sb=new StringBuilder();
 							sb.Append("insert into [right](epId,objectId,flag,rightFlag,rightId,rightTypeId) values("+epId+","+objectId+","+flag+",1,"+clIds[i]+",'"+SqlEscape(Convert.ToString(clientTypeIds[i]))+"')");
-							this.DBConnection.ExecuteNonQuery(CommandType.Text,sb.ToString());
+							this.DBConnection.ExecuteNonQuery(myTrans,CommandType.Text,sb.ToString());
 						}
 					}
 					myTrans.Commit();

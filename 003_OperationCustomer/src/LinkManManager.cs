@@ -229,13 +229,13 @@ namespace Operation.Customer
             {
                 if (clId == 0)
                     strWhere = "where a.epId=" + epId + " order by a.lmId desc";
-                else strWhere = "where a.clId=" + clId + " order by a.lmId desc";
+                else strWhere = "where a.clId=" + clId + " and a.epId=" + epId + " order by a.lmId desc";
             }
             else
             {
                 if (clId == 0)
                     strWhere = "where a.epId=" + epId + " and " + strWhere + " order by a.lmId desc";
-                else strWhere = "where a.clId=" + clId + " and " + strWhere + " order by a.lmId desc";
+                else strWhere = "where a.clId=" + clId + " and a.epId=" + epId + " and " + strWhere + " order by a.lmId desc";
             }
 
             string strTotalStr = "select count(a.lmId) from " + strFrom + strWhere.Remove(strWhere.IndexOf("order by"));
@@ -363,7 +363,7 @@ namespace Operation.Customer
             {
                 strWhere = "where a.Birthday between '" + EscapeSql(strStarDate) + "' and '" + EscapeSql(strEndDate) + "'";
             }
-            string strTotalStr = "select count(a.LMID) from vLinkManForSms a " + strWhere;
+            string strTotalStr = "select count(a.LMID) from vLinkManForSms a " + strWhere + " and a.epId=" + base.EpId;
             strWhere = strWhere + " and a.epId=" + base.EpId + " order by a.lmId desc";
 
             DbCommand dbComm = DBConnection.GetStoredProcCommand("spCRM_GetRecordByPageWithOrderby");

@@ -159,7 +159,7 @@ namespace Operation.Customer
             {
                 if (clId == 0)
                     strWhere = "where a.epId=" + epId + " order by a.nId desc";
-                else strWhere = "where a.clId=" + clId + " order by a.nId desc";
+                else strWhere = "where a.clId=" + clId + " and a.epId=" + epId + " order by a.nId desc";
             }
 
             string strTotalStr = "select count(a.nId) from " + strFrom + strWhere.Remove(strWhere.IndexOf("order by"));

@@ -61,12 +61,13 @@ namespace Operation.Tests
             Add(a, "张三");
             Add(a, "李四");
             int wang = Add(b, "王五");
+            new LinkManManager(Form(b, "张三", "epId", new Company().EpId.ToString())).Add(out string err);
             var mgr = new LinkManManager(c.Login);
             DataSet page = mgr.GetListByCondition(c.EpId, 0, 0, 2, 1, "", "", out int total);
             Assert.Equal(3, total);
             Assert.Equal(wang, page.Tables[0].Rows[0]["lmId"]);
-            mgr.GetListByCondition(c.EpId, a, 0, 10, 1, "", "a.Duty='经理'", out total);
-            Assert.Equal(2, total);
+            mgr.GetListByCondition(c.EpId, b, 0, 10, 1, "", "a.Duty='经理'", out total);
+            Assert.Equal(1, total);
             Assert.Null(mgr.GetListByCondition(c.EpId, a, 0, 10, 0, "", "", out total));
 
             page = mgr.GetListByCondition("乙公司" + c.EpId, "", "", "", "", "", "", "", "", "1980-01-01", "1980-12-31", 10, 1, out total);
@@ -75,7 +76,6 @@ namespace Operation.Tests
             Assert.Equal("乙公司" + c.EpId, page.Tables[0].Rows[0]["CLName"]);
             mgr.GetListByCondition("乙公司" + c.EpId, "", "", "0", "", "", "", "", "", "1980-01-01", "1980-12-31", 10, 1, out total);
             Assert.Equal(0, total);
-            new LinkManManager(Form(a, "张三", "epId", new Company().EpId.ToString())).Add(out string err);
             DataTable sms = mgr.GetListByCondition("", "张", "", "1", "", "", "", "", "", "1980-01-01", "1980-12-31", "1").Tables[0];
             Assert.Equal("13900000000", sms.Rows[0]["Mobile"]);
             Assert.Single(sms.Rows);
@@ -117,6 +117,7 @@ namespace Operation.Tests
         {
             int clId = Customer("笔记公司");
             Assert.Equal(0, new NoteManager(c.Form("clId", clId.ToString(), "title", "拜访", "content", "谈了价格")).Add(out string err));
+            new NoteManager(new Company().Form("clId", clId.ToString(), "title", "别家", "content", "")).Add(out err);
             DataSet page = new NoteManager(c.Login).GetListByCondition(c.EpId, c.EmId, clId, 10, 1, "", "", "", out int total);
             Assert.Equal(1, total);
             Assert.Equal(c.Login, page.Tables[0].Rows[0]["creatorName"]);

@@ -87,6 +87,7 @@ namespace Operation.Tests
         [Fact]
         public void CustomerDetails()
         {
+            Assert.Equal("a.*", new CustomerManager(c.Login).GetShowInAdd());
             Company.Scalar("insert into constDefineCusSetting(epId,coTableField,isShowInAdd) values(@epId,'clName',1)", "epId", c.EpId);
             Company.Scalar("insert into constDefineCusSetting(epId,coTableField,isShowInAdd) values(@epId,'Tel',1)", "epId", c.EpId);
             Company.Scalar("insert into constDefineCusSetting(epId,coTableField,isExt) values(@epId,'extField1',1)", "epId", c.EpId);
@@ -116,6 +117,8 @@ namespace Operation.Tests
             Assert.Equal(3, total);
             Assert.Equal(hidden, page.Tables[0].Rows[0]["clId"]);
             Assert.Equal("客户", page.Tables[0].Rows[0]["otName"]);
+            page = mgr.GetListByCondition(0, "", c.EpId, c.EmId, rlId, 10, 1, "", "", "k.clId", out total);
+            Assert.Equal(own, page.Tables[0].Rows[0]["clId"]);
             new CustomerManager(c.Form("clIds", hidden + ",", "rlId", rlId.ToString(), "accessLevel", "0")).SaveCustomerRight(out string err);
             mgr.GetListByCondition(0, "", c.EpId, c.EmId, rlId, 10, 1, "", "", "", out total);
             Assert.Equal(2, total);
@@ -195,9 +198,11 @@ namespace Operation.Tests
         {
             int root = Add("总部");
             int branch = Add("分部");
+            var mgr = new CustomerManager(c.Login);
+            Assert.Equal("000001", mgr.GetNewRootClassId(c.EpId, c.EmId));
+            Company.Scalar("insert into client(epId,clName,clTypeId,child_number) values(@epId,'别家','000005',1)", "epId", new Company().EpId);
             Company.Scalar("update client set clTypeId='000001',child_number=1,child_count=1 where clId=@clId", "clId", root);
             Company.Scalar("update client set clTypeId='000001100001',parentTypeId='000001' where clId=@clId", "clId", branch);
-            var mgr = new CustomerManager(c.Login);
             mgr.GetNewCurrentClassId(c.EpId, c.EmId, "000001", out int number, out int count, out string classId);
             Assert.Equal("000001100002", classId);
             Assert.Equal(1, count);
@@ -206,15 +211,19 @@ namespace Operation.Tests
             Assert.Equal("000002", mgr.GetNewRootClassId(c.EpId, c.EmId));
             Assert.Equal(0, new CustomerManager(c.Form("emId", c.EmId.ToString(), "clId", "0")).GetCustomerByParent(out string err, out DataTable dt));
             Assert.Equal("分部", dt.Rows[0]["clName"]);
-            Assert.Contains(mgr.GetCustomerByHaveChild(c.EpId, c.EmId, "").Tables[0].Select(), r => "总部".Equals(r["text"]));
+            Assert.Equal("总部", Assert.Single(mgr.GetCustomerByHaveChild(c.EpId, c.EmId, "").Tables[0].Select())["text"]);
             Assert.Empty(mgr.GetCustomerByHaveChild(c.EpId, c.EmId, "000001").Tables[0].Rows);
             Assert.Equal("000001100001", mgr.GetCustomerByParent(c.EpId, c.EmId, "000001").Tables[0].Rows[0]["id"]);
-            Assert.Contains(mgr.GetCustomerByParent(c.EpId, c.EmId, "").Tables[0].Select(), r => "000001".Equals(r["id"]));
+            Assert.Equal("000001", Assert.Single(mgr.GetCustomerByParent(c.EpId, c.EmId, "").Tables[0].Select())["id"]);
             Assert.Equal(0, mgr.GetCustomerByParent_Role(c.EpId, rlId, "000001").Tables[0].Rows[0]["isCheck"]);
+            Assert.Equal("000001", Assert.Single(mgr.GetCustomerByParent_Role(c.EpId, rlId, "").Tables[0].Select())["id"]);
             Assert.Equal(0, mgr.GetCustomerByParent_EmId(c.EpId, c.EmId, "000001").Tables[0].Rows[0]["isCheck"]);
+            Assert.Equal("000001", Assert.Single(mgr.GetCustomerByParent_EmId(c.EpId, c.EmId, "").Tables[0].Select())["id"]);
             Assert.Equal(2, mgr.GetCustomerTreeByEmId(c.EpId, c.EmId).Tables[0].Rows.Count);
             Assert.Equal("000001", mgr.GetAllCustomerTree(c.EpId).Tables[0].Rows[0]["Id"]);
             Assert.Empty(mgr.GetCustomerTreeByRlId(c.EpId, rlId).Tables[0].Rows);
+            Company.Scalar("insert into client(epId,clName,clTypeId,parentTypeId) values(@epId,'十号','000010','')", "epId", c.EpId);
+            Assert.Equal("000011", mgr.GetNewRootClassId(c.EpId, c.EmId));
         }
 
         [Fact]
@@ -225,6 +234,7 @@ namespace Operation.Tests
             var mgr = new CustomerManager(c.Login);
             Assert.False(mgr.SaveRoleRights(c.EpId, "user", 0, new ArrayList(), new ArrayList()));
             Assert.True(mgr.SaveRoleRights(c.EpId, "employee", c.EmId, new ArrayList { clId }, new ArrayList { "000001100001" }));
+            Assert.False(mgr.SaveRoleRights(c.EpId, "employee", c.EmId, new ArrayList { "x" }, new ArrayList { "" }));
             Assert.Equal(1, mgr.GetCustomerByParent_EmId(c.EpId, c.EmId, "000001").Tables[0].Rows[0]["isCheck"]);
             Assert.True(mgr.SaveRoleRights(c.EpId, "user", rlId, new ArrayList { clId }, new ArrayList { "000001" }));
             Assert.Equal(clId, mgr.GetCustomerTreeByRlId(c.EpId, rlId).Tables[0].Rows[0]["clId"]);
