@@ -393,7 +393,7 @@ namespace Operation.BBS
 		public bool MergeBoardNextLevel(int boardID,string currentClassID,string parentID, int sortNum)
 		{
             string classId;
-            int falseSortNum = CreateSortNum(parentID);
+            int newSortNum = CreateSortNum(parentID);
 
             using (DbConnection connection = DBConnection.CreateConnection())
 			{
@@ -403,8 +403,8 @@ namespace Operation.BBS
 				{
 					DBConnection.ExecuteNonQuery(tran, CommandType.Text, "update BBS_Board set SortNum=" + CreateSortNum(parentID) +
 																			" where ID=" + boardID + " and epId=" + EpId);
-                    DBConnection.ExecuteNonQuery(tran, CommandType.Text, "update BBS_Board set ClassID= ParentID + cast((100000+ " + falseSortNum + ") as varchar) where ID=" + boardID + " and epId=" + EpId);
-                    classId = parentID + Convert.ToString(100000 + falseSortNum);
+                    DBConnection.ExecuteNonQuery(tran, CommandType.Text, "update BBS_Board set ClassID= ParentID + cast((100000+ " + newSortNum + ") as varchar) where ID=" + boardID + " and epId=" + EpId);
+                    classId = parentID + Convert.ToString(100000 + newSortNum);
 
                     DBConnection.ExecuteNonQuery(tran, CommandType.Text, "update BBS_Board set ParentID='" + EscapeSql(classId) + "' where ParentID='" + EscapeSql(currentClassID) + "' and epId=" + EpId);
 					tran.Commit();

@@ -197,16 +197,16 @@ namespace Operation.BBS
             StringBuilder strSql = new StringBuilder();
             strSql.Append("select ID from BBS_Mark where SubjectID=" + subjectID + " and CreatorID=" + creatorID + "" +
                           " and ObjectTable='BBS_Subject' and ActionID=" + queryStatus + " and epId=" + EpId + "");
-            int sul;
+            int markId;
             if (DBConnection.ExecuteScalar(CommandType.Text, strSql.ToString()) == null)
             {
-                sul = 0;
+                markId = 0;
             }
             else
             {
-                sul = (int)DBConnection.ExecuteScalar(CommandType.Text, strSql.ToString());
+                markId = (int)DBConnection.ExecuteScalar(CommandType.Text, strSql.ToString());
             }
-            return sul;
+            return markId;
         }
 
         public void Delete(int subjectID, int boardID, out string attFiles, AttachmentManager attMgr)
@@ -417,16 +417,16 @@ namespace Operation.BBS
         /// </summary>
         /// <param name="boardID"></param>
         /// <param name="objectId"></param>
-        /// <param name="isvote"></param>
-        public void UpDateIsAttach(string boardID, string objectId, bool isvote)
+        /// <param name="isAttach"></param>
+        public void UpDateIsAttach(string boardID, string objectId, bool isAttach)
         {
             try
             {
-                string appenddName;
-                if (isvote) appenddName = "1";
-                else appenddName = "0";
+                string attachFlag;
+                if (isAttach) attachFlag = "1";
+                else attachFlag = "0";
 
-                string strSql = "update BBS_Subject set ModifyTime=GetDate(),IsAttach=" + appenddName +
+                string strSql = "update BBS_Subject set ModifyTime=GetDate(),IsAttach=" + attachFlag +
                                 " where boardId=@boardId" +
                                 " and ID=@objectId and epId=" + EpId;
                 DbCommand dbCommand = DBConnection.GetSqlStringCommand(strSql);
@@ -459,9 +459,9 @@ namespace Operation.BBS
         /// <summary>
         /// 更新主题文章回复数
         /// </summary>
-        /// <param name="boarid"></param>
+        /// <param name="boardID"></param>
         /// <param name="objectid"></param>
-        public void UpDateReplyCount(string boarid, string objectid)
+        public void UpDateReplyCount(string boardID, string objectid)
         {
             StringBuilder strBud = new StringBuilder();
             strBud.Append("update BBS_Subject set ReplyCount=(select ReplyCount from BBS_Subject where ID=@objectId" +

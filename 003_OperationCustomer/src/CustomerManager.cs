@@ -109,10 +109,10 @@ namespace Operation.Customer
 				objTypeId = otm.GetOtTypeIdById(otId);
 			}
 
-			StringBuilder selectSql_0 = new StringBuilder();
-			selectSql_0.Append("select count(*) from client where epId="+epId+" and clName='"+SqlEscape(clName)+"'");
-			int ck = Convert.ToInt32(DBConnection.ExecuteScalar(CommandType.Text,selectSql_0.ToString())) ;
-			if(ck > 0) return false ;
+			StringBuilder selectSql = new StringBuilder();
+			selectSql.Append("select count(*) from client where epId="+epId+" and clName='"+EscapeSql(clName)+"'");
+			int count = Convert.ToInt32(DBConnection.ExecuteScalar(CommandType.Text,selectSql.ToString())) ;
+			if(count > 0) return false ;
 			else
 			{
 				StringBuilder sqlStr=new StringBuilder();
@@ -141,7 +141,7 @@ namespace Operation.Customer
 					{
 						foreach(DataRow dr in ds_avlExt.Tables[0].Rows)
 						{
-							sqlStr.Append(",'"+SqlEscape(m_datas[dr["coTableField"].ToString()])+"'");
+							sqlStr.Append(",'"+EscapeSql(m_datas[dr["coTableField"].ToString()])+"'");
 						}
 					}
 				}
@@ -237,7 +237,7 @@ namespace Operation.Customer
 				{
 					foreach(DataRow dr in ds_avlExt.Tables[0].Rows)
 					{
-						sqlStr.Append(",'"+SqlEscape(m_datas[dr["coTableField"].ToString()])+"'");
+						sqlStr.Append(",'"+EscapeSql(m_datas[dr["coTableField"].ToString()])+"'");
 					}
 				}
 			}
@@ -432,7 +432,7 @@ namespace Operation.Customer
 			{
 				foreach(DataRow dr in ds.Tables[0].Rows)
 				{
-					sb.Append(dr["coTableField"].ToString()+"='"+SqlEscape(m_datas[dr["coTableField"].ToString()])+"',");
+					sb.Append(dr["coTableField"].ToString()+"='"+EscapeSql(m_datas[dr["coTableField"].ToString()])+"',");
 				}
 			}
 			return sb;
@@ -447,14 +447,14 @@ namespace Operation.Customer
 			int clId=Convert.ToInt32(m_datas["clId"]);
 			try
 			{
-				DbCommand dbComStrTree = DBConnection.GetStoredProcCommand("spCRM_DeleteCustomer");
-				DBConnection.AddInParameter(dbComStrTree, "epId", DbType.Int32, EpId);
-				DBConnection.AddInParameter(dbComStrTree, "clId", DbType.AnsiString, clId);
-				DBConnection.AddOutParameter(dbComStrTree, "ErrCode", DbType.Int32, 0);
-				DBConnection.AddOutParameter(dbComStrTree, "chvErrMsg", DbType.AnsiString, 100);
-				DBConnection.ExecuteNonQuery(dbComStrTree);
-				int flag = (int)DBConnection.GetParameterValue(dbComStrTree, "ErrCode");
-				strErr=(string)DBConnection.GetParameterValue(dbComStrTree, "chvErrMsg");
+				DbCommand dbCommand = DBConnection.GetStoredProcCommand("spCRM_DeleteCustomer");
+				DBConnection.AddInParameter(dbCommand, "epId", DbType.Int32, EpId);
+				DBConnection.AddInParameter(dbCommand, "clId", DbType.AnsiString, clId);
+				DBConnection.AddOutParameter(dbCommand, "ErrCode", DbType.Int32, 0);
+				DBConnection.AddOutParameter(dbCommand, "chvErrMsg", DbType.AnsiString, 100);
+				DBConnection.ExecuteNonQuery(dbCommand);
+				int flag = (int)DBConnection.GetParameterValue(dbCommand, "ErrCode");
+				strErr=(string)DBConnection.GetParameterValue(dbCommand, "chvErrMsg");
 				if(flag==-1) throw(new Exception(strErr));
 
 			}
@@ -526,14 +526,14 @@ namespace Operation.Customer
 			string clIds=m_datas["clIds"].ToString();
 			try
 			{
-				DbCommand dbComStrTree = DBConnection.GetStoredProcCommand("spCRM_BatchDeleteCustomer");
-				DBConnection.AddInParameter(dbComStrTree, "epId", DbType.Int32, EpId);
-				DBConnection.AddInParameter(dbComStrTree, "clIds", DbType.AnsiString, clIds);
-				DBConnection.AddOutParameter(dbComStrTree, "ErrCode", DbType.Int32, 0);
-				DBConnection.AddOutParameter(dbComStrTree, "chvErrMsg", DbType.AnsiString, 100);
-				DBConnection.ExecuteNonQuery(dbComStrTree);
-				int flag = (int)DBConnection.GetParameterValue(dbComStrTree, "ErrCode");
-				strErr=(string)DBConnection.GetParameterValue(dbComStrTree, "chvErrMsg");
+				DbCommand dbCommand = DBConnection.GetStoredProcCommand("spCRM_BatchDeleteCustomer");
+				DBConnection.AddInParameter(dbCommand, "epId", DbType.Int32, EpId);
+				DBConnection.AddInParameter(dbCommand, "clIds", DbType.AnsiString, clIds);
+				DBConnection.AddOutParameter(dbCommand, "ErrCode", DbType.Int32, 0);
+				DBConnection.AddOutParameter(dbCommand, "chvErrMsg", DbType.AnsiString, 100);
+				DBConnection.ExecuteNonQuery(dbCommand);
+				int flag = (int)DBConnection.GetParameterValue(dbCommand, "ErrCode");
+				strErr=(string)DBConnection.GetParameterValue(dbCommand, "chvErrMsg");
 				if(flag==-1) throw(new Exception(strErr));
 
 			}
@@ -815,7 +815,7 @@ namespace Operation.Customer
 		/// <returns>数据集</returns>
 		public int GetClientByTel(out string strErr, out DataTable dt)
 		{
-			string tel=SqlEscape(m_datas["tel"]);
+			string tel=EscapeSql(m_datas["tel"]);
 			int epId=Convert.ToInt32(m_datas["epId"]);
 
 			int flag=-1;
@@ -857,11 +857,11 @@ namespace Operation.Customer
 			string sql="";
 			if(m_datas["parentTypeId"]==null||m_datas["parentTypeId"]=="")
 			{
-				sql="select clTypeId,clName from client where emId='"+SqlEscape(m_datas["emId"])+"' and parentTypeId like '000001' and epId="+base.EpId;
+				sql="select clTypeId,clName from client where emId='"+EscapeSql(m_datas["emId"])+"' and parentTypeId like '000001' and epId="+base.EpId;
 			}
 			else
 			{
-				sql="select clTypeId,clName from client where emId='"+SqlEscape(m_datas["emId"])+"' and parentTypeId like '"+ SqlEscape(m_datas["parentTypeId"])+"' and epId="+base.EpId;
+				sql="select clTypeId,clName from client where emId='"+EscapeSql(m_datas["emId"])+"' and parentTypeId like '"+ EscapeSql(m_datas["parentTypeId"])+"' and epId="+base.EpId;
 			}	
 			DataSet ds;
 			try
@@ -892,7 +892,7 @@ namespace Operation.Customer
 			}
 			else
 			{
-				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isnull(rightId,0) as rightId from client a left join [right] b on a.clId=b.rightId where parentTypeId='"+SqlEscape(parentTypeId)+"' and  emId="+emId+" and a.epId="+epId +" and a.child_number>0";
+				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isnull(rightId,0) as rightId from client a left join [right] b on a.clId=b.rightId where parentTypeId='"+EscapeSql(parentTypeId)+"' and  emId="+emId+" and a.epId="+epId +" and a.child_number>0";
 			}	
 			DataSet ds=base.DBConnection.ExecuteDataSet(CommandType.Text,sql);
 			return ds;
@@ -910,7 +910,7 @@ namespace Operation.Customer
 			}
 			else
 			{
-				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isnull(rightId,0) as rightId,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId where parentTypeId='"+SqlEscape(parentTypeId)+"' and  emId="+emId+" and a.epId="+epId ;
+				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isnull(rightId,0) as rightId,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId where parentTypeId='"+EscapeSql(parentTypeId)+"' and  emId="+emId+" and a.epId="+epId ;
 			}	
 			DataSet ds=base.DBConnection.ExecuteDataSet(CommandType.Text,sql);
 			return ds;
@@ -929,7 +929,7 @@ namespace Operation.Customer
 			}
 			else
 			{
-				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId and b.flag=1 and b.rightFlag=1 left join role c on c.rlId=b.objectId and c.rlId="+rlId+" where parentTypeId='"+SqlEscape(parentTypeId)+"' and a.epId="+epId ;
+				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId and b.flag=1 and b.rightFlag=1 left join role c on c.rlId=b.objectId and c.rlId="+rlId+" where parentTypeId='"+EscapeSql(parentTypeId)+"' and a.epId="+epId ;
 			}	
 			DataSet ds=base.DBConnection.ExecuteDataSet(CommandType.Text,sql);
 			return ds;
@@ -947,7 +947,7 @@ namespace Operation.Customer
 			}
 			else
 			{
-				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId and b.flag=0 and b.rightFlag=1 and b.objectId="+emId+" where parentTypeId='"+SqlEscape(parentTypeId)+"' and a.epId="+epId ;
+				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId and b.flag=0 and b.rightFlag=1 and b.objectId="+emId+" where parentTypeId='"+EscapeSql(parentTypeId)+"' and a.epId="+epId ;
 			}	
 			DataSet ds=base.DBConnection.ExecuteDataSet(CommandType.Text,sql);
 			return ds;
@@ -990,7 +990,7 @@ namespace Operation.Customer
 
 			
 			jsql.Insert(0,"select * from objectType where epId="+epId+" and ");
-			string sql1="select count(*) from ("+jsql.ToString()+ " )as m where m.objectTypeId='"+SqlEscape(otTypeId)+"'";
+			string sql1="select count(*) from ("+jsql.ToString()+ " )as m where m.objectTypeId='"+EscapeSql(otTypeId)+"'";
 			int ck=Convert.ToInt32(DBConnection.ExecuteScalar(CommandType.Text,sql1));
 			if(ck > 0) bresult=true;
 			return bresult;
@@ -1045,11 +1045,11 @@ namespace Operation.Customer
 
 			if(m_datas["parentTypeId"]==null||m_datas["parentTypeId"]=="")
 			{
-				sql2="select clTypeId,clName from client where emId='"+SqlEscape(m_datas["emId"])+"' and parentTypeId like '000001' and epId="+base.EpId;
+				sql2="select clTypeId,clName from client where emId='"+EscapeSql(m_datas["emId"])+"' and parentTypeId like '000001' and epId="+base.EpId;
 			}
 			else
 			{
-				sql2="select clTypeId,clName from client where emId='"+SqlEscape(m_datas["emId"])+"' and parentTypeId like '"+ SqlEscape(m_datas["parentTypeId"])+"' and epId="+base.EpId;
+				sql2="select clTypeId,clName from client where emId='"+EscapeSql(m_datas["emId"])+"' and parentTypeId like '"+ EscapeSql(m_datas["parentTypeId"])+"' and epId="+base.EpId;
 			}	
 
 			try
@@ -1101,7 +1101,7 @@ namespace Operation.Customer
 						if(Int32.Parse(str)>0)
 						{
 							StringBuilder sb=new StringBuilder();
-							sb.Append("insert into [right](epId,objectId,flag,rightFlag,rightId,rightTypeId) values("+epId+","+objectId+","+flag+",1,"+clIds[i]+",'"+SqlEscape(Convert.ToString(clientTypeIds[i]))+"')");
+							sb.Append("insert into [right](epId,objectId,flag,rightFlag,rightId,rightTypeId) values("+epId+","+objectId+","+flag+",1,"+clIds[i]+",'"+EscapeSql(Convert.ToString(clientTypeIds[i]))+"')");
 							this.DBConnection.ExecuteNonQuery(myTrans,CommandType.Text,sb.ToString());
 						}
 					}
@@ -1182,7 +1182,7 @@ namespace Operation.Customer
 		/// <summary>
 		/// 转义SQL字符串中的单引号
 		/// </summary>
-		private static string SqlEscape(string value)
+		private static string EscapeSql(string value)
 		{
 			return value==null?null:value.Replace("'","''");
 		}
