@@ -322,7 +322,7 @@ namespace Operation.Customer
 			string newchild_id="";
 			if(MinClassIdLength-newchild_id.Length!=0)
 			{
-				newchild_id=newchildNumber.ToString().PadLeft(6,'0');
+				newchild_id=newchildNumber.ToString().PadLeft(MinClassIdLength,'0');
 			}
 			return newchild_id;
 		}
@@ -857,7 +857,7 @@ namespace Operation.Customer
 			string sql="";
 			if(m_datas["parentTypeId"]==null||m_datas["parentTypeId"]=="")
 			{
-				sql="select clTypeId,clName from client where emId='"+EscapeSql(m_datas["emId"])+"' and parentTypeId like '000001' and epId="+base.EpId;
+				sql="select clTypeId,clName from client where emId='"+EscapeSql(m_datas["emId"])+"' and parentTypeId like '"+RootDefaultId+"' and epId="+base.EpId;
 			}
 			else
 			{
@@ -1045,7 +1045,7 @@ namespace Operation.Customer
 
 			if(m_datas["parentTypeId"]==null||m_datas["parentTypeId"]=="")
 			{
-				sql2="select clTypeId,clName from client where emId='"+EscapeSql(m_datas["emId"])+"' and parentTypeId like '000001' and epId="+base.EpId;
+				sql2="select clTypeId,clName from client where emId='"+EscapeSql(m_datas["emId"])+"' and parentTypeId like '"+RootDefaultId+"' and epId="+base.EpId;
 			}
 			else
 			{
