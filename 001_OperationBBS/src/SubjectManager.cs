@@ -216,7 +216,6 @@ namespace Operation.BBS
                 DataSet subjectDs = GetSonSubjectByID(subjectID, boardID);
                 if (subjectDs.Tables[0].Rows.Count < 1)
                 {
-                    subjectDs = null;
                     subjectDs = GetSubjectByID(subjectID.ToString(), boardID.ToString());
                 }
                 attFiles = "";
@@ -282,7 +281,6 @@ namespace Operation.BBS
         {
             try
             {
-                id = 0;
                 id = (int) DBConnection.ExecuteScalar("spBBS_AddSubject", userId, userName, ip, parentId, "BBS_Subject",
                                                       artic, IsBook, pubTime, crypt, content, face, IsVote, VoteResult,
                                                       OptionNum, voteOption, IsVoteAccess, votors, voteEnd, IsAttach,

@@ -894,8 +894,7 @@ namespace Operation.Customer
 			{
 				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isnull(rightId,0) as rightId from client a left join [right] b on a.clId=b.rightId where parentTypeId='"+EscapeSql(parentTypeId)+"' and  emId="+emId+" and a.epId="+epId +" and a.child_number>0";
 			}	
-			DataSet ds=base.DBConnection.ExecuteDataSet(CommandType.Text,sql);
-			return ds;
+			return base.DBConnection.ExecuteDataSet(CommandType.Text,sql);
 		}
 		/// <summary>
 		/// 根据parentTypeId得到客户(节点表示)
@@ -912,8 +911,7 @@ namespace Operation.Customer
 			{
 				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isnull(rightId,0) as rightId,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId where parentTypeId='"+EscapeSql(parentTypeId)+"' and  emId="+emId+" and a.epId="+epId ;
 			}	
-			DataSet ds=base.DBConnection.ExecuteDataSet(CommandType.Text,sql);
-			return ds;
+			return base.DBConnection.ExecuteDataSet(CommandType.Text,sql);
 		}
 
 		/// <summary>
@@ -931,8 +929,7 @@ namespace Operation.Customer
 			{
 				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId and b.flag=1 and b.rightFlag=1 left join role c on c.rlId=b.objectId and c.rlId="+rlId+" where parentTypeId='"+EscapeSql(parentTypeId)+"' and a.epId="+epId ;
 			}	
-			DataSet ds=base.DBConnection.ExecuteDataSet(CommandType.Text,sql);
-			return ds;
+			return base.DBConnection.ExecuteDataSet(CommandType.Text,sql);
 		}
 		/// <summary>
 		/// 根据parentTypeId得到客户
@@ -949,14 +946,12 @@ namespace Operation.Customer
 			{
 				sql="select child_number as sonnumber ,ClTypeId as id,clName as text,isCheck=	case when rightId is null or rightId<1 then 0 else 1 end from client a left join [right] b on a.clId=b.rightId and b.flag=0 and b.rightFlag=1 and b.objectId="+emId+" where parentTypeId='"+EscapeSql(parentTypeId)+"' and a.epId="+epId ;
 			}	
-			DataSet ds=base.DBConnection.ExecuteDataSet(CommandType.Text,sql);
-			return ds;
+			return base.DBConnection.ExecuteDataSet(CommandType.Text,sql);
 		}
 		public DataSet GetCustomerTreeByEmId(int epId, int emId)
 		{
 			string sql="select child_number as sonnumber ,clTypeId as id,clName as text,isnull(rightId,0) as rightId from client a left join [right] b on a.clId=b.rightId where emId="+emId+" and a.epId="+epId+" order by clTypeId ";
-			DataSet ds=base.DBConnection.ExecuteDataSet(CommandType.Text,sql);
-			return ds;
+			return base.DBConnection.ExecuteDataSet(CommandType.Text,sql);
 		}
 		/// <summary>
 		/// 判断用户是否对该类型客户拥有权限

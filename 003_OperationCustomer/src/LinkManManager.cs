@@ -422,10 +422,6 @@ namespace Operation.Customer
             string strWhere = "";
             string strFrom = "";
             string strSql = "";
-            string strFldName;
-            string strReturnColumns;
-            strFldName = "a.lmId";
-            strReturnColumns = "a.*";
             if (strFrom == "")
             {
                 strFrom = " vLinkManForSms a ";
@@ -455,8 +451,7 @@ namespace Operation.Customer
                 strSql = "select LMName,Mobile from vLinkManForSms a " + strWhere;
             }
             DbCommand dbComm = DBConnection.GetSqlStringCommand(strSql);
-            DataSet dsResult = DBConnection.ExecuteDataSet(dbComm);
-            return dsResult;
+            return DBConnection.ExecuteDataSet(dbComm);
         }
         /// <summary>
         /// 得到联系人的地址
