@@ -26,11 +26,6 @@ namespace Operation.BBS
 			m_datas = datas;
 		}
 
-		private static string EscapeSql(string value)
-		{
-			return value == null ? null : value.Replace("'", "''");
-		}
-
 		#region  BasicMethod
 
 		/// <summary>

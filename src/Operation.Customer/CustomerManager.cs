@@ -1174,13 +1174,5 @@ namespace Operation.Customer
 
 		#endregion
 
-		/// <summary>
-		/// 转义SQL字符串中的单引号
-		/// </summary>
-		private static string EscapeSql(string value)
-		{
-			return value==null?null:value.Replace("'","''");
-		}
-		
 	}
 }

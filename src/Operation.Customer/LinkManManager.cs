@@ -409,11 +409,6 @@ namespace Operation.Customer
             }
         }
 
-        private static string EscapeSql(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         /// <summary>
         /// 查询客户联系人
         /// </summary>

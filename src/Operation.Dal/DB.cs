@@ -98,5 +98,13 @@ namespace Operation.Dal
         {
             return str.Trim(trimChar);
         }
+
+        /// <summary>
+        /// 转义SQL字符串中的单引号
+        /// </summary>
+        protected static string EscapeSql(string value)
+        {
+            return value==null?null:value.Replace("'","''");
+        }
     }
 }
